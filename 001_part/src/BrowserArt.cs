@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class BrowserArt : MonoBehaviour
+{
+	public string id;
+	public Vector3 size = new Vector3(1, 1, 0.1f);
+
+	void OnMouseDown()
+	{
+		BrowserCom.Log("Drag " + transform.name);
+
+		if (HangTool.instance)
+			HangTool.instance.AddArtworkAndGrab(id, size, guiTexture.texture);
+
+
+		// The thumbnail is destroyed on click whether or not a HangTool took it.
+		Destroy(gameObject);
+	}
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+[ExecuteInEditMode()]
+public class ClipObjectProjector : MonoBehaviour {
+	public Texture clipTexture;
+
+public void OnRenderObject (){
+    // Sets the same global names as ClipObject, so whichever object renders last decides their
+    // values.
+    Shader.SetGlobalTexture ("_ClipTexture", clipTexture);
+    float xx = camera.orthographicSize * 0.5f;
+    float cameraNearPlane = camera.nearClipPlane;
+    float cameraFarPlane = camera.farClipPlane;
+    Matrix4x4 camProj = Matrix4x4.Ortho(-1, 1, -1, 1, 0, 1);
+    Shader.SetGlobalMatrix ("_ClipTextureMatrix", transform.worldToLocalMatrix * camProj);
+    
+}
+}
