@@ -167,6 +167,28 @@ public partial class DataManager : MonoBehaviour {
 		BrowserCom.Log("DataManager.BuildData() done!");
     }
 
+    public static void StoreWallColor(GameObject[] _walls) {
+        sceneData.colors = new ColorData[_walls.Length];
+        for (int i = 0; i < _walls.Length; i++) {
+            sceneData.colors[i] = new ColorData(_walls[i].name, _walls[i].renderer.material.color);
+        }
+    }
+
+    public static void StoreWalls(GameObject[] _walls) {
+        sceneData.walls = new WallData[_walls.Length];
+        for (int i = 0; i < _walls.Length; i++) {
+            sceneData.walls[i] = new WallData(_walls[i]);
+        }
+    }
+
+    public static void StoreArt(GameObject[] _art) {
+        sceneData.art = new ArtData[_art.Length];
+        for (int i = 0; i < _art.Length; i++) {
+            Artwork a = (Artwork)_art[i].GetComponent(typeof(Artwork));
+            sceneData.art[i] = new ArtData(_art[i], a.id, a.frame, a.spot, a.type, a.size);
+        }
+    }
+
     public static void StoreGuide(ArrayList _arr) {
         sceneData.tour = new TourData[_arr.Count];
         int count = 0;
@@ -215,7 +237,7 @@ public partial class DataManager : MonoBehaviour {
             // create wall prefab in those positions & rot
             foreach (WallData w in sceneData.walls) {
                 // View mode instantiates static walls; other modes use editable wall prefabs.
-                if(SceneManager.mode == BrowserMode.view) {
+                if(SceneManager.mode == SceneManager.Mode.visit) {
                     Transform t = (Transform)Instantiate(SceneManager.instance.staticWallPrefab, w.position, w.rotation);
                     t.localScale = w.scale;
                     // set color

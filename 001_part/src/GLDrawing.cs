@@ -110,7 +110,7 @@ public class GLDrawing : MonoBehaviour
 		GL.End();
 	}
 
-	ArrayList guides;
+	ArrayList guides = new ArrayList();
 	Color guideColor;
 	Color activeColor;
 	/// <summary>
@@ -121,8 +121,6 @@ public class GLDrawing : MonoBehaviour
 
 	public void AddGuide (Support.Edge _e)
 	{
-		// guides is only created by ClearGuides, so a call before the first rendered frame with
-		// guides finds it unassigned.
 		guides.Add (_e);
 	}
 

@@ -288,7 +288,7 @@ public partial class GuidedTour : MonoBehaviour
 		inTransition 			= false;
 		
 		//tell browser to show comment window
-		if(SceneManager.mode == SceneManager.Mode.Preview)
+		if(SceneManager.mode == SceneManager.Mode.visit)
 			BrowserCom.instance.ExternalComment_show(currentTarget.comment);
 		else //if edit, pause screen
 		{
@@ -340,6 +340,36 @@ public partial class GuidedTour : MonoBehaviour
 		}
 	
 		GuidedTourParticles.particles 		= tmpArr;
+	}
+	
+	/// <summary>
+	/// Joins the points in tour order with flat strips lineSize wide, raised as the points are.
+	/// </summary>
+	private void UpdateMapLines()
+	{
+		lineMesh.Clear();
+		
+		int n = guidePositions.Count - 1;
+		if(n < 1) return;
+		
+		Vector3[] v = new Vector3[n*4];
+		int[] t = new int[n*6];
+		for(int i=0; i<n; i++)
+		{
+			Vector3 p0 = ((DataManager.TourData)guidePositions[i]).position + Vector3.up*5.0f;
+			Vector3 p1 = ((DataManager.TourData)guidePositions[i+1]).position + Vector3.up*5.0f;
+			Vector3 side = Vector3.Cross(p1 - p0, Vector3.up).normalized * lineSize * 0.5f;
+			
+			v[i*4] = p0 + side;		v[i*4+1] = p0 - side;
+			v[i*4+2] = p1 - side;	v[i*4+3] = p1 + side;
+			
+			int[] quad = {0, 1, 2, 2, 3, 0};
+			for(int j=0; j<6; j++)
+				t[i*6+j] = i*4 + quad[j];
+		}
+		
+		lineMesh.vertices = v;
+		lineMesh.triangles = t;
 	}
 	
 	private Vector3 FPCPosition()

@@ -1238,6 +1238,31 @@ public partial class HangTool : MonoBehaviour {
 
 	}
 
+	// "<key>=<width>x<height>" gives (width, height, 0); a value that doesn't parse gives 0.
+	Vector3 GetKeyDouble(string _data)
+	{
+
+		string[] v = _data.Substring(_data.IndexOf("=") + 1).Split("x"[0]);
+
+		float[] f = new float[2];
+
+		for(int i = 0; i<f.Length && i<v.Length; i++)
+		{
+
+			try
+			{
+				f[i] = Convert.ToSingle(v[i]);
+			}
+			catch
+			{
+			}
+
+		}
+
+		return new Vector3(f[0], f[1], 0);
+
+	}
+
 	void ReleaseDropBoxAsset()
 	{
 		if(dropboxID == "")

@@ -10,7 +10,7 @@ public class ObstacleCheck : MonoBehaviour {
 			other.gameObject.layer != 10
 		) return;
 
-		HangTool.instance.AddObstacle(other.transform);
+		HangTool.instance.AddObstacle(other.transform, null);
 	}
 	void OnTriggerExit (Collider other) {	
 		HangTool.instance.RemoveObstacle(other.transform);

@@ -91,7 +91,7 @@ public class SceneManager : MonoBehaviour {
 			StartCoroutine("CreateScene", true);
 		} else {
 			// Falls back to the "dalleren" space when no space has been set.
-			if (space == null) space = "dalleren";
+			if (string.IsNullOrEmpty(space)) space = "dalleren";
 			StartCoroutine("CreateScene", false);
 		}
 	}

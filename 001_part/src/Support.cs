@@ -10,7 +10,7 @@ public class Support : MonoBehaviour {
 	public static bool lockInputs;
 
 	// find closest point on edge //
-	public static Vector3 ProjectPointOnEdge(Vector3 _pt, Vector3 _p0, Vector3 _p1, bool infiniteEdge) {
+	public static Vector3 ProjectPointOnEdge(Vector3 _pt, Vector3 _p0, Vector3 _p1, bool infiniteEdge = false) {
 		// t is the position of the projection along the edge, 0 at _p0 and 1 at _p1; e.g.
 		// _p0=(0,0,0), _p1=(2,0,0), _pt=(1,5,0) gives t=0.5. V is the squared edge length, so a
 		// zero-length edge divides by zero.
