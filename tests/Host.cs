@@ -84,10 +84,21 @@ static class Host {
 			if (lines[i] == "> " + command) r.Add(lines[i + 1]);
 		return r.ToArray();
 	}
+	// All the lines printed after the last time the command was typed, up to the next command.
+	public static string[] Block(string output, string command) {
+		string[] lines = output.Split('\n');
+		int i = Array.LastIndexOf(lines, "> " + command);
+		Assert.True(i >= 0, "no " + command + " in:\n" + output);
+		return lines.Skip(i + 1).TakeWhile(l => !l.StartsWith("> ")).ToArray();
+	}
 	public static string Answer(string output, string command) {
 		string[] a = Answers(output, command);
 		Assert.True(a.Length > 0, "no answer to " + command + " in:\n" + output);
 		return a[a.Length - 1];
+	}
+	// Loads the server's image into the drop box, then drags it from there to the pointer's new place.
+	public static string Hang(string art, string size, string to) {
+		return "send BrowserCom LoadAsset size=" + size + "&" + art + "\nframes 3\non DropboxAsset\npress\nframes 2\n" + to + "\nframes 3\nrelease\nframes 2\n";
 	}
 	// The numbers of "key=(x, y, z)" in a dump line.
 	public static float[] Vec(string line, string key) {

@@ -602,6 +602,7 @@ public class WallTool : MonoBehaviour
 			ScaleHandle script = (ScaleHandle)h.GetComponent(typeof(ScaleHandle));
 			script.wallTool = this; // Connect script with this
 			script.dir = gizmoDirs[i]; // Set direction
+			script.dirAbs = Vector3.Max(gizmoDirs[i], -gizmoDirs[i]);
 		}
 	}
 	

@@ -91,9 +91,9 @@ static class Player {
 			case "get": Console.WriteLine(Format(Get(w[1], w[2]))); break;
 			case "tagged": Console.WriteLine(string.Join(" ", GameObject.FindGameObjectsWithTag(rest).Select(g => g.name))); break;
 			case "lines":
-				foreach (Line l in GL.lastFrame) Console.WriteLine("GL " + l);
-				foreach (Line l in UnityEngine.Debug.lastFrame) Console.WriteLine("Debug " + l);
-				Console.WriteLine(GL.lastMeshes.Count + " meshes");
+				foreach (Line l in GL.lines) Console.WriteLine("GL " + l);
+				foreach (Line l in UnityEngine.Debug.lines) Console.WriteLine("Debug " + l);
+				Console.WriteLine(GL.meshes.Count + " meshes");
 				break;
 			case "gui": foreach (string s in UnityEngine.GUILayout.items) Console.WriteLine(s); break;
 			default: Console.WriteLine("unknown command " + w[0]); break;
@@ -114,17 +114,15 @@ static class Player {
 		else g.SendMessage(method, value);
 	}
 
-	// An object by path from a root, or by name anywhere, active or not.
+	// An object by name or by path "a/b/c" from an object named a, roots first, active or not.
 	static GameObject Find(string path) {
 		string[] p = path.Split('/');
-		foreach (GameObject g in Engine.Live()) {
-			Transform t = g.transform.parent == null && g.name == p[0] ? g.transform : null;
+		foreach (GameObject g in Engine.Live().Where(x => x.name == p[0]).OrderBy(x => x.transform.parent != null)) {
+			Transform t = g.transform;
 			for (int i = 1; i < p.Length && t != null; i++) t = t.Find(p[i]);
 			if (t != null) return t.gameObject;
 		}
-		GameObject any = Engine.Live().FirstOrDefault(g => g.name == path);
-		if (any == null) throw new Exception("no object " + path);
-		return any;
+		throw new Exception("no object " + path);
 	}
 
 	// A GUI texture's centre, else where the frontmost enabled camera sees the object.
@@ -157,7 +155,7 @@ static class Player {
 			o = Find(target).GetComponents(typeof(Component)).FirstOrDefault(c => c.GetType().Name == p[0]);
 			if (o == null) throw new Exception("no component " + p[0]);
 		}
-		Type type = o == null ? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(p[0])).First(x => x != null) : o.GetType();
+		Type type = o == null ? AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(x => x.Name == p[0]) : o.GetType();
 		for (int i = 1; i < p.Length; i++) {
 			const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
 			FieldInfo f = type.GetField(p[i], all);

@@ -65,8 +65,8 @@ static class Scenes {
 		sm.statusbar = Gui("StatusBar", smo.transform, 312, 360, 0, 12, 5);
 		Loading loading = Add<Loading>(Obj("Loading", smo.transform));
 		loading.follow = sm.statusbg;
-		loading.tex = new[] { Gui("Mark0", loading.transform, 0, 0, 8, 8, 6), Gui("Mark1", loading.transform, 0, 0, 8, 8, 6), Gui("Mark2", loading.transform, 0, 0, 8, 8, 6) };
-		loading.ttl = Gui("LoadingTitle", loading.transform, 0, 0, 120, 16, 6);
+		loading.tex = new[] { Gui("Mark0", smo.transform, 0, 0, 8, 8, 6), Gui("Mark1", smo.transform, 0, 0, 8, 8, 6), Gui("Mark2", smo.transform, 0, 0, 8, 8, 6) };
+		loading.ttl = Gui("LoadingTitle", smo.transform, 0, 0, 120, 16, 6);
 		loading.col = Color.white;
 
 		Transform art = Prefab(Artwork()).transform;
@@ -142,7 +142,7 @@ static class Scenes {
 		GameObject gui = Obj("GUI");
 		Add<GUIRoot>(gui);
 		Transform root = gui.transform;
-		Add<BtnPreventClickThrough>(Gui("Panel", root, 0, -170, 480, 170, 0.2f, 0, 1).gameObject);
+		Add<BtnPreventClickThrough>(Gui("Panel", root, 0, -130, 480, 130, 0.2f, 0, 1).gameObject);
 
 		GameObject nav = Obj("Nav", root);
 		GUILayout layout = Add<GUILayout>(nav);
@@ -227,10 +227,11 @@ static class Scenes {
 		GUITexture lockBtn = Gui("LockBtn", null, -20, 0, 16, 16, 4);
 		Add<LockBtn>(lockBtn.gameObject);
 		wt.lockBtnPrefab = Prefab(lockBtn);
-		Face("aw_back", w.transform, new Vector3(0, 0, 0.45f), new Vector3(1, 1, 0.1f), 0);
-		Face("aw_front", w.transform, new Vector3(0, 0, -0.45f), new Vector3(1, 1, 0.1f), 180);
-		Face("aw_left", w.transform, new Vector3(-0.45f, 0, 0), new Vector3(1, 1, 0.1f), -90);
-		Face("aw_right", w.transform, new Vector3(0.45f, 0, 0), new Vector3(1, 1, 0.1f), 90);
+		// Just inside the wall's faces, so a click meets the wall first.
+		Face("aw_back", w.transform, new Vector3(0, 0, 0.44f), new Vector3(1, 1, 0.1f), 0);
+		Face("aw_front", w.transform, new Vector3(0, 0, -0.44f), new Vector3(1, 1, 0.1f), 180);
+		Face("aw_left", w.transform, new Vector3(-0.44f, 0, 0), new Vector3(1, 1, 0.1f), -90);
+		Face("aw_right", w.transform, new Vector3(0.44f, 0, 0), new Vector3(1, 1, 0.1f), 90);
 		return w;
 	}
 	static GameObject MapIndicators() {
@@ -252,25 +253,28 @@ static class Scenes {
 		for (int i = 0; i < 6; i++) Button("Nav" + i, v.transform, 10 + 36 * i, -42, Btn.Function.Navigation, i, true);
 		return v;
 	}
+	// What the cameras show: not the hanging checks (12), the wall-drag helpers (18) or drag planes (20).
+	const int Seen = ~(1 << 12 | 1 << 18 | 1 << 20);
 	static GameObject FPC() {
 		GameObject f = Obj("SimpleFPC");
 		CharacterController cc = Add<CharacterController>(f);
 		cc.height = 1.8f; cc.radius = 0.3f;
 		Add<FPCSimpleWalker>(f);
 		GameObject cam = Obj("FPC Camera", f.transform, new Vector3(0, 0.7f, 0));
-		Add<Camera>(cam);
+		Add<Camera>(cam).cullingMask = Seen;
 		Add<GLDrawing>(cam);
 		return f;
 	}
 	static GameObject BuildCameras() {
 		GameObject b = Obj("BuildCameras");
-		GameObject bird = Obj("Camera_Birdseye", Obj("Camera_Birdseye_mover", b.transform, new Vector3(0, 4, 0)).transform, new Vector3(0, 20, -20));
-		bird.transform.localRotation = Quaternion.Euler(45, 0, 0);
-		Add<Camera>(bird).fieldOfView = 20;
+		GameObject bird = Obj("Camera_Birdseye", Obj("Camera_Birdseye_mover", b.transform, new Vector3(0, 4, 0)).transform, new Vector3(0, 18, -30));
+		bird.transform.localRotation = Quaternion.Euler(34.5f, 0, 0);
+		Camera bc = Add<Camera>(bird);
+		bc.fieldOfView = 30; bc.cullingMask = Seen;
 		Add<GLDrawing>(bird);
 		GameObject t = Obj("Camera_Transition", b.transform);
 		Camera tc = Add<Camera>(t);
-		tc.enabled = false; tc.depth = 1;
+		tc.enabled = false; tc.depth = 1; tc.cullingMask = Seen;
 		Add<GLDrawing>(t);
 		return b;
 	}

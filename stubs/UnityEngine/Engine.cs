@@ -139,6 +139,7 @@ namespace UnityEngine {
 			GameObject src = original as GameObject ?? ((Component)original).go;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject copy = Clone(src, null, map);
+			copy.name = src.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> p in map.ToArray())
 				if (p.Key is MonoBehaviour) CopyFields(p.Key, p.Value, map);
 			if (position.HasValue) { copy.tr.position = position.Value; copy.tr.rotation = rotation; }

@@ -82,10 +82,9 @@ namespace UnityEngine {
 	}
 
 	public static class Debug {
-		internal static List<Line> lines = new List<Line>(), lastFrame = new List<Line>();
+		internal static readonly List<Line> lines = new List<Line>();
 		public static void Log(object message) { Engine.output(message == null ? "Null" : message.ToString()); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { lines.Add(new Line { from = start, to = end, color = color }); }
-		internal static void NewFrame() { lastFrame = lines; lines = new List<Line>(); }
 	}
 
 	// Immediate-mode layout from the top left: rows go down, a horizontal group goes right. A button is

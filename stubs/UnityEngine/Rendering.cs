@@ -224,17 +224,15 @@ namespace UnityEngine {
 		public Color color;
 		public override string ToString() { return from.ToString("F2") + " -> " + to.ToString("F2") + " " + color; }
 	}
-	// Keeps the lines drawn in the last frame.
+	// Keeps the lines drawn in the last frame, until the next begins.
 	public static class GL {
 		public const int LINES = 1;
 		static UnityEngine.Color current = UnityEngine.Color.white;
 		static readonly List<Vector3> open = new List<Vector3>();
-		internal static List<Line> lines = new List<Line>(), lastFrame = new List<Line>();
-		internal static List<Mesh> meshes = new List<Mesh>(), lastMeshes = new List<Mesh>();
+		internal static readonly List<Line> lines = new List<Line>();
+		internal static readonly List<Mesh> meshes = new List<Mesh>();
 		internal static void NewFrame() {
-			lastFrame = lines; lines = new List<Line>();
-			lastMeshes = meshes; meshes = new List<Mesh>();
-			Debug.NewFrame();
+			lines.Clear(); meshes.Clear(); Debug.lines.Clear();
 		}
 		public static void Begin(int mode) { open.Clear(); }
 		public static void End() { open.Clear(); }
