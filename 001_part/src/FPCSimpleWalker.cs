@@ -37,6 +37,12 @@ public class FPCSimpleWalker : MonoBehaviour
 		// rotation.
 		transform.localRotation = originalRotation * q;
 		
+		//walk along the heading with the axes and the move buttons, held on the floor
+		if(grounded)
+			moveDirection = transform.TransformDirection(new Vector3(Input.GetAxis("Horizontal") + dirx, 0, Input.GetAxis("Vertical") + diry)) * speed;
+		moveDirection.y -= gravity * Time.deltaTime;
+		grounded = (controller.Move(moveDirection * Time.deltaTime) & CollisionFlags.Below) != 0;
+		
 		//check when moving to invalidate intro sequence
 		if( Input.GetAxis("Horizontal") != 0 || Input.GetAxis("Vertical") != 0 )
 		{
