@@ -67,7 +67,7 @@ public class SocketAction : MonoBehaviour {
       if(go) {
         foreach(Transform child in go.transform) {
           if(!child.renderer) continue;
-          child.renderer.material.color = new Color(255, 253, 242);
+          child.renderer.material.color = new Color(255/255.0f, 253/255.0f, 242/255.0f);
         }
       }
       go = GameObject.Find("ArtRoot");
