@@ -100,7 +100,7 @@ static class Player {
 		}
 	}
 
-	// The page's SendMessage: a text argument is turned into the number or flag the method takes.
+	// The page's SendMessage: a text argument is turned into the number, flag or "x,y,z" vector the method takes.
 	static void Send(string target, string method, string text) {
 		GameObject g = GameObject.Find(target);
 		if (g == null) { Console.WriteLine("no object " + target); return; }
@@ -108,7 +108,8 @@ static class Player {
 		foreach (Component c in g.GetComponents(typeof(MonoBehaviour))) {
 			MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (m != null && m.GetParameters().Length == 1 && text != null && m.GetParameters()[0].ParameterType != typeof(string))
-				value = Convert.ChangeType(text, m.GetParameters()[0].ParameterType);
+				value = m.GetParameters()[0].ParameterType != typeof(Vector3) ? Convert.ChangeType(text, m.GetParameters()[0].ParameterType)
+					: new Vector3(float.Parse(text.Split(',')[0]), float.Parse(text.Split(',')[1]), float.Parse(text.Split(',')[2]));
 		}
 		if (text == null) g.SendMessage(method);
 		else g.SendMessage(method, value);

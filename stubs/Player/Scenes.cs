@@ -336,9 +336,7 @@ static class Scenes {
 		GameObject main = Obj("MainCamera", null, new Vector3(0, 1, -10));
 		main.tag = "MainCamera";
 		Add<Camera>(main);
-		GameObject shot = Obj("ShotCamera");
-		Add<Camera>(shot).enabled = false;
-		Add<LargeScreenshot>(shot).rt = new RenderTexture[0];
+		Add<LargeScreenshot>(main).rt = new RenderTexture[0];
 		Camera c0 = Add<Camera>(Obj("Cam0", null, new Vector3(-5, 1, 0))), c1 = Add<Camera>(Obj("Cam1", null, new Vector3(5, 2, 0)));
 		c1.transform.rotation = Quaternion.Euler(0, 90, 0);
 		CameraTransition ct = Add<CameraTransition>(Obj("Transition"));
@@ -361,13 +359,13 @@ static class Scenes {
 		cc.meshTransform = mesh.transform;
 		cc.lineEnd01 = Obj("LineEnd01", null, new Vector3(-1, -1, 5)).transform;
 		cc.lineEnd02 = Obj("LineEnd02", null, new Vector3(1, -1, 5)).transform;
-		Texture clip = Tex("clip");
 		GameObject clipper = Obj("Clip", null, new Vector3(2, 0, 0));
 		clipper.transform.localScale = new Vector3(4, 1, 1);
-		Add<ClipObject>(clipper).clipTexture = clip;
+		Add<MeshRenderer>(clipper).sharedMaterial = new Material("");
+		Add<ClipObject>(clipper).clipTexture = Tex("clip");
 		Camera projector = Add<Camera>(Obj("ClipProjector"));
 		projector.orthographic = true; projector.enabled = false;
-		Add<ClipObjectProjector>(projector.gameObject).clipTexture = clip;
+		Add<ClipObjectProjector>(projector.gameObject).clipTexture = Tex("projected");
 		Add<InstantiateResource>(Obj("Downloader"));
 		Add<StreamAdditiveScene>(Obj("Streamer")).guiOffset = 60;
 		Engine.assets["SampleBase.unity3d"] = Prefab(Box("SampleBase", null, Vector3.zero, Vector3.one, 0, true));
