@@ -96,7 +96,7 @@ public class ToolsTests {
 	}
 
 	// Both set the same globals each frame; the projector, later in the scene, has the last word.
-	const string Globals = "get Clip MeshRenderer.sharedMaterial.shader.globals";
+	const string Globals = "get - Shader.globals";
 	[Fact]
 	public void ClipObjectSetsTheClipTextureAndMatrixFromItsScale() {
 		string o = Tools("frames 1\nsend Clip OnRenderObject\n" + Globals);
@@ -113,14 +113,14 @@ public class ToolsTests {
 	// The GUI's buttons: "Download <url>" at y 20 (InstantiateResource), at y 60 (StreamAdditiveScene); mouse y counts up.
 	[Fact]
 	public void InstantiateResourceDownloadsInstantiatesAndUnloadsOrShowsTheError() {
-		string o = Tools("frames 1\ngui\nmouse 100 738\nclick\ngui\ndump SampleBase\nclick\ngui\ndump SampleBase");
+		string o = Tools("frames 1\ngui\nmouse 100 738\nclick\ngui\ndump SampleBase(Clone)\nclick\ngui\ndump SampleBase(Clone)");
 		string[] gui = Host.Answers(o, "gui");
 		Assert.StartsWith("Button \"Download SampleBase.unity3d\" (x:0.00, y:20.00,", gui[0]);
 		Assert.StartsWith("Label \"100%\"", gui[1]);
 		Assert.Contains("Button \"Unload Resource\" (x:40.00, y:20.00,", o);
-		string[] dumps = Host.Answers(o, "dump SampleBase");
-		Assert.StartsWith("SampleBase active=True", dumps[0]);
-		Assert.Equal("error: no object SampleBase", dumps[1]);
+		string[] dumps = Host.Answers(o, "dump SampleBase(Clone)");
+		Assert.StartsWith("SampleBase(Clone) active=True", dumps[0]);
+		Assert.Equal("error: no object SampleBase(Clone)", dumps[1]);
 		Assert.Equal(gui[0], gui[2]);
 
 		string p = Host.Project();

@@ -365,7 +365,6 @@ static class Scenes {
 		cc.lineEnd02 = Obj("LineEnd02", null, new Vector3(1, -1, 5)).transform;
 		GameObject clipper = Obj("Clip", null, new Vector3(2, 0, 0));
 		clipper.transform.localScale = new Vector3(4, 1, 1);
-		Add<MeshRenderer>(clipper).sharedMaterial = new Material("");
 		Add<ClipObject>(clipper).clipTexture = Tex("clip");
 		Camera projector = Add<Camera>(Obj("ClipProjector"));
 		projector.orthographic = true; projector.enabled = false;
