@@ -41,8 +41,12 @@ static class Host {
 	}
 	static string StartServer() {
 		ServerData = Temp();
+		return StartServer(ServerData, out _);
+	}
+	// A site's server of its own on a free port, serving the player's page folder.
+	public static string StartServer(string data, out Process server) {
 		string url = "http://127.0.0.1:" + FreePort();
-		Start("ExhibitionServer", "--urls " + url + " --data \"" + ServerData + "\" --web \"" + Path.Combine(Root, "stubs", "Player", "web") + "\"", Root);
+		server = Start("ExhibitionServer", "--urls " + url + " --data \"" + data + "\" --web \"" + Path.Combine(Root, "stubs", "Player", "web") + "\"", Root);
 		using HttpClient http = new HttpClient();
 		for (int i = 0; i < 200; i++) {
 			try { http.GetStringAsync(url + "/exhibition/load/none").Wait(); return url; } catch (Exception) { Thread.Sleep(100); }
@@ -58,6 +62,25 @@ static class Host {
 			File.Copy(f, to);
 		}
 		return d;
+	}
+
+	// An exhibition saved on the server as the editor would save it.
+	public static void Save(DataManager.SpaceData exhibition) {
+		using HttpClient http = new HttpClient();
+		MultipartFormDataContent form = new MultipartFormDataContent { { new StringContent(DataManager.SerializeToXmlString(exhibition)), "data" } };
+		http.PostAsync(Site + "/exhibition/save/" + exhibition.id, form).Result.EnsureSuccessStatusCode();
+	}
+	// A saved exhibition: a blue wall_n, a red added wall, art1 on wall_n and a tour of two commented points.
+	public static DataManager.SpaceData Sample(string id) {
+		return new DataManager.SpaceData {
+			id = id, space = "dalleren",
+			colors = new[] { new DataManager.ColorData("wall_n", new UnityEngine.Color(0, 0, 1, 1)) },
+			walls = new[] { new DataManager.WallData { position = new UnityEngine.Vector3(3, 1.5f, 2), scale = new UnityEngine.Vector3(2, 3, 0.2f), rotation = UnityEngine.Quaternion.identity, color = new UnityEngine.Color(1, 0, 0, 1) } },
+			art = new[] { new DataManager.ArtData { id = "art1", position = new UnityEngine.Vector3(1, 1.5f, 9.93f), rotation = UnityEngine.Quaternion.Euler(0, 180, 0), size = new UnityEngine.Vector3(120, 80, 2), frame = -1 } },
+			tour = new[] {
+				new DataManager.TourData { position = new UnityEngine.Vector3(0, 0.9f, -4), rotation = UnityEngine.Quaternion.identity, comment = "one\ntwo" },
+				new DataManager.TourData { position = new UnityEngine.Vector3(0, 0.9f, 0), rotation = UnityEngine.Quaternion.identity, comment = "three" } }
+		};
 	}
 
 	// One Player run: the commands as typed, then the end of input; returns what it printed.

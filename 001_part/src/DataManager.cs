@@ -246,6 +246,7 @@ public partial class DataManager : MonoBehaviour {
                 else {
                     // in normal mode, use item-walls
                     Transform t = (Transform)Instantiate(SceneManager.instance.wallPrefab, w.position, w.rotation);
+                    t.tag = "DynamicWall";
                     t.localScale = w.scale;
                     // set color
                     t.renderer.material.color = w.color;

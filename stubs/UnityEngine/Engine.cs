@@ -245,11 +245,13 @@ namespace UnityEngine {
 				if (c.owner == (object)owner && (name == null || c.name == name)) { c.done = true; coroutines.Remove(c); }
 		}
 		static void Step(Coroutine c) {
-			try {
-				if (!c.routine.MoveNext()) { c.done = true; coroutines.Remove(c); return; }
-			} catch (Exception e) {
-				Report(c.owner, c.name ?? "coroutine", e);
+			bool more = false;
+			try { more = c.routine.MoveNext(); } catch (Exception e) { Report(c.owner, c.name ?? "coroutine", e); }
+			if (!more) {
+				// A coroutine waiting for this one goes on at once.
 				c.done = true; coroutines.Remove(c);
+				foreach (Coroutine p in coroutines.ToArray())
+					if (p.wait == (object)c && !p.done) Step(p);
 				return;
 			}
 			c.wait = c.routine.Current;
