@@ -7,7 +7,11 @@ using System.Xml.Serialization;
 
 namespace UnityEngine {
 	static class Fmt {
-		public static string F(float v, string f) { return v.ToString(f, CultureInfo.InvariantCulture); }
+		// A value that rounds to zero prints without a sign.
+		public static string F(float v, string f) {
+			string s = v.ToString(f, CultureInfo.InvariantCulture);
+			return s.StartsWith("-") && s.Trim('-', '0', '.') == "" ? s.Substring(1) : s;
+		}
 	}
 
 	public struct Vector2 {
