@@ -25,7 +25,7 @@ public class AssetBrowser : MonoBehaviour
 	
 	// Privates
 	private float scrollPos = 0f; // Position of horizontal scroll 0-1
-	private int h; // Height of the bg (= screen.height)
+	private int h; // Height of the bg
 	private int hArt = 0; // Height of aech art
 	
 	public Vector2 marg; // Margin around the contents in the list
@@ -44,8 +44,7 @@ public class AssetBrowser : MonoBehaviour
 
 	void Start()
 	{
-		// h is never assigned in the shown code, so it still holds 0 here and every art height
-		// depends on marg.y alone.
+		h = bg.height;
 		hArt = (int)(h - marg.y * 2);
 
 		CreateGUI();

@@ -12,6 +12,9 @@ public class BrowserArt : MonoBehaviour
 		if (HangTool.instance)
 			HangTool.instance.AddArtworkAndGrab(id, size, guiTexture.texture);
 
+		if (AssetBrowser.instance)
+			AssetBrowser.instance.GrabArt(transform);
+
 
 		// The thumbnail is destroyed on click whether or not a HangTool took it.
 		Destroy(gameObject);

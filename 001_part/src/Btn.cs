@@ -71,6 +71,7 @@ public class Btn : MonoBehaviour {
 	{
 		inside = false;
 
+		if(!isActive) return;
 		if(!over) return;
 		if(Support.pressed) return;
 		guiTexture.texture = std;
@@ -83,7 +84,7 @@ public class Btn : MonoBehaviour {
 		Support.pressed = true;
 
 		//show pressed state image
-		if(down) guiTexture.texture = down;
+		if(down && isActive) guiTexture.texture = down;
 
 		//find fps script (used for movement)
 		if(!FPCScript){
@@ -108,7 +109,7 @@ public class Btn : MonoBehaviour {
 		Support.pressed = false;
 		dwn = false;
 		// On release show rollover if still inside and one exists, otherwise the standard texture.
-		guiTexture.texture = ( inside ? (over == null ? std : over) : std);
+		if(isActive) guiTexture.texture = ( inside ? (over == null ? std : over) : std);
 
 		// Zeroes the walker's input on every release, whichever button it was.
 		if(FPCScript) FPCScript.Move (0.0f, 0.0f);

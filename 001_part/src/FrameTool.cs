@@ -22,8 +22,18 @@ public class FrameTool : MonoBehaviour
 	int currentFrameIndex = -1;
 
 
+	void Update()
+	{
+		UpdateFrame();
+	}
+
+	// Letting go of a dragged frame over a hung artwork frames it.
 	void UpdateFrame()
 	{
+		if(!dragging || Input.GetMouseButton(0)) return;
+		
+		dragging = false;
+		if(GLDrawing.selectedArt2D) AddFrameToArtwork(GLDrawing.selectedArt2D, currentFrameIndex);
 	}
 
 	void AddFrameToArtwork(Transform _artwork, int _index)
