@@ -49,10 +49,13 @@ public class HangTests {
 	}
 
 	[Fact]
-	public void ArtHungOverAnotherGoesToTheNearestFreeSpotBesideIt() {
+	public void ArtHungOverAnotherGoesToTheNearestFreeSpotBesideItOrShowsItsImageWhenThereIsNone() {
 		string o = Host.Edit("exhibition/edit/clear", Host.Hang("art2", "80x120", "on hang_n")
-			+ "send BrowserCom LoadAsset size=120x80&art1\nframes 3\non DropboxAsset\npress\nframes 2\nmouse 525 600\nframes 3\nget Managers HangTool.obstacleCount\nrelease\nframes 2\ndump art1");
+			+ "send BrowserCom LoadAsset size=120x80&art1\nframes 3\non DropboxAsset\npress\nframes 2\nmouse 525 600\nframes 3\nget Managers HangTool.obstacleCount\nrelease\nframes 2\ndump art1\n"
+			+ "send BrowserCom LoadAsset size=1900x290&art3\nframes 3\non DropboxAsset\npress\nframes 2\nmouse 530 598\nframes 4\ndump DragArt\ndump art3");
 		Assert.Equal("1", Host.Answer(o, "get Managers HangTool.obstacleCount"));
 		Assert.Equal(new[] { 1.01f, 1.52f, 9.94f }, Host.Vec(Host.Answer(o, "dump art1"), "pos"));
+		Assert.Contains("active=True", Host.Answer(o, "dump DragArt"));
+		Assert.Equal(new[] { 100000f, 100000, 100000 }, Host.Vec(Host.Answer(o, "dump art3"), "pos"));
 	}
 }

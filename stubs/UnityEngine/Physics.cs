@@ -129,7 +129,7 @@ namespace UnityEngine {
 				if (a.min[i] >= b.max[i] || b.min[i] >= a.max[i]) return false;
 			return true;
 		}
-		// Once a frame: trigger messages for pairs with a body or controller, collision messages where
+		// Once a frame: trigger messages where a trigger meets another collider, collision messages where
 		// one of two solid colliders has a moving body.
 		internal static void Step() {
 			Collider[] all = Colliders().ToArray();
@@ -140,7 +140,6 @@ namespace UnityEngine {
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++) {
 					Collider a = all[i], b = all[j];
-					if (body[i] == null && body[j] == null && !(a is CharacterController) && !(b is CharacterController)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && !(body[i] != null && !body[i].isKinematic) && !(body[j] != null && !body[j].isKinematic)) continue;
 					long k = Key(a, b);
