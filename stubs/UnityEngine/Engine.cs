@@ -185,7 +185,7 @@ namespace UnityEngine {
 		static bool Serialized(Type t) {
 			if (t.IsArray) return Serialized(t.GetElementType());
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-				|| (t.IsValueType && (t.Namespace == "UnityEngine" || t.IsSerializable));
+				|| (t.IsValueType && (t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false)));
 		}
 		static void WakeTree(GameObject g) {
 			if (g.activeSelf) foreach (Component c in g.components.ToArray()) Awake(c);

@@ -96,15 +96,12 @@ namespace UnityEngine {
 		// Unity 3 finds only active objects; a name with '/' is a path from a root object.
 		public static GameObject Find(string name) {
 			string[] path = name.Split('/');
-			foreach (GameObject g in Engine.Live()) {
-				if (g.tr.parent != null || g.name != path[0]) continue;
+			if (path.Length == 1) return Engine.Live().FirstOrDefault(g => g.name == name && g.activeSelf);
+			foreach (GameObject g in Engine.Live().Where(g => g.tr.parent == null && g.name == path[0]).ToArray()) {
 				Transform t = g.tr;
 				for (int i = 1; i < path.Length && t != null; i++) t = t.Find(path[i]);
-				if (t != null && (path.Length > 1 || g.activeSelf) && t.gameObject.activeSelf) return t.gameObject;
+				if (t != null && t.gameObject.activeSelf) return t.gameObject;
 			}
-			if (path.Length == 1)
-				foreach (GameObject g in Engine.Live())
-					if (g.name == name && g.activeSelf) return g;
 			return null;
 		}
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
