@@ -55,16 +55,13 @@ public class DisplayTests {
 	}
 
 	[Fact]
-	public async Task TheDisplayMirrorsTheArtAndWallColoursOfTheEditor() {
+	public void TheDisplayMirrorsTheArtAndWallColoursOfTheEditor() {
 		DataManager.SpaceData ex = new DataManager.SpaceData {
 			id = "mirror", space = "dalleren",
 			colors = new[] { new DataManager.ColorData("wall_n", new Color(0.5f, 0.25f, 1, 1)) },
 			art = new[] { new DataManager.ArtData { id = "art1", position = new Vector3(1, 1.5f, 9.9f), rotation = Quaternion.Euler(0, 180, 0), size = new Vector3(120, 80, 2), frame = -1 } }
 		};
-		using (HttpClient http = new HttpClient()) {
-			MultipartFormDataContent form = new MultipartFormDataContent { { new StringContent(DataManager.SerializeToXmlString(ex)), "data" } };
-			(await http.PostAsync(Host.Site + "/exhibition/save/mirror", form)).EnsureSuccessStatusCode();
-		}
+		Host.Save(ex);
 		Process relay = Relay(), d = Player("--scene display"), e = null;
 		try {
 			Do(d, "frames 2");

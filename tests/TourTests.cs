@@ -41,6 +41,7 @@ public class TourTests {
 		Assert.EndsWith("page: GUI.HideComment()\n> axis Vertical 0", o.Substring(0, o.LastIndexOf("> axis Vertical 0") + 17));
 
 		o = Host.Edit("exhibition/tour-travel", "on Next\nclick\nseconds 1\non Next\nclick\nseconds 1\ndump SimpleFPC");
+		Assert.Contains("page: GUI.ShowComment(one{NL}two)", o);
 		Assert.Contains("page: GUI.ShowComment(three)", o);
 		Assert.Equal(new[] { 0f, 0.9f, 0 }, Host.Vec(Host.Answer(o, "dump SimpleFPC"), "pos"));
 	}

@@ -15,8 +15,9 @@ public class WallTests {
 	[Fact]
 	public void AMovedWallTakesItsArtAlong() {
 		string o = Host.Edit("exhibition/edit/movewall", Add + Host.Hang("art2", "80x120", "on DynamicWall(Clone)")
-			+ "get art2 Artwork.wall\nmouse 488 340\npress\nframes 2\nmouse 600 350\nframes 5\nrelease\nframes 2\ndump DynamicWall(Clone)\ndump art2");
+			+ "get art2 Artwork.wall\nmouse 488 340\nframes 1\nlines\npress\nframes 2\nmouse 600 350\nframes 5\nrelease\nframes 2\ndump DynamicWall(Clone)\ndump art2");
 		Assert.Equal("aw_front", Host.Answer(o, "get art2 Artwork.wall"));
+		Assert.Equal(12, Host.Block(o, "lines").Count(l => l.EndsWith("RGBA(0.100, 0.300, 1.000, 1.000)")));
 		float[] wall = Host.Vec(Host.Answer(o, "dump DynamicWall(Clone)"), "pos"), art = Host.Vec(Host.Answer(o, "dump art2"), "pos");
 		Assert.Equal(new[] { 2.31f, 1.5f, -1.56f }, wall);
 		Assert.Equal(wall[0], art[0], 2);
