@@ -219,7 +219,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public struct Line {
+	internal struct Line {
 		public Vector3 from, to;
 		public Color color;
 		public override string ToString() { return from.ToString("F2") + " -> " + to.ToString("F2") + " " + color; }
