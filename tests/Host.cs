@@ -129,7 +129,4 @@ static class Host {
 		Assert.True(m.Success, key + " not in " + line);
 		return m.Groups[1].Value.Split(',').Select(s => float.Parse(s.Trim().Split(':').Last(), CultureInfo.InvariantCulture)).ToArray();
 	}
-	public static float Num(string line, string key) {
-		return float.Parse(Regex.Match(line, Regex.Escape(key) + @"([-0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
-	}
 }
