@@ -56,7 +56,6 @@ namespace UnityEngine {
 			}
 			return m;
 		}
-		internal static bool Has(Component c, string name) { return c is MonoBehaviour && Methods(c.GetType(), name).Length > 0; }
 		// Calls a script method with no argument or one; a method returning IEnumerator starts as a coroutine.
 		internal static bool Call(Component c, string name, object arg, bool hasArg) {
 			if (!(c is MonoBehaviour)) return false;
@@ -289,10 +288,9 @@ namespace UnityEngine {
 				Message(cam.go, "OnPreRender", null);
 				Message(cam.go, "OnPostRender", null);
 			}
-			foreach (MonoBehaviour b in Running()) if (Has(b, "OnRenderObject")) Call(b, "OnRenderObject", null, false);
+			foreach (MonoBehaviour b in Running()) Call(b, "OnRenderObject", null, false);
 			GUILayout.items.Clear();
-			foreach (MonoBehaviour b in Running())
-				if (Has(b, "OnGUI")) { GUILayout.Reset(); Call(b, "OnGUI", null, false); }
+			foreach (MonoBehaviour b in Running()) { GUILayout.Reset(); Call(b, "OnGUI", null, false); }
 			endOfFrame = true;
 			RunCoroutines(true);
 			endOfFrame = false;
