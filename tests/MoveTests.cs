@@ -39,12 +39,14 @@ public class MoveTests {
 	[Fact]
 	public void TheWalkerTurnsAndWalksOnTheFloorWithAxesAndButtons() {
 		string o = Host.Edit("exhibition/edit/walk", "on Pov\nclick\nseconds 1.6\naxis Vertical 1\nseconds 1\naxis Vertical 0\nframes 1\ndump SimpleFPC\naxis Rotate 1\nseconds 1\naxis Rotate 0\n"
-			+ "on Nav4\npress\nseconds 1\nrelease\nseconds 1\ndump SimpleFPC\non Button5\npress\nseconds 1\nrelease\nframes 1\ndump SimpleFPC");
+			+ "on Nav4\npress\nseconds 1\nrelease\nseconds 1\ndump SimpleFPC\non Button5\npress\nseconds 1\nrelease\nframes 1\ndump SimpleFPC\naxis Vertical 1\nseconds 4\naxis Vertical 0\nframes 1\ndump SimpleFPC");
 		string[] w = Host.Answers(o, "dump SimpleFPC");
 		Assert.Equal(new[] { 0f, 0.9f, 1 }, Host.Vec(w[0], "pos"));
 		Assert.Equal(new[] { 2.95f, 0.9f, 1.52f }, Host.Vec(w[1], "pos"));
 		Assert.Equal(new[] { 0f, 80, 0 }, Host.Vec(w[1], "rot"));
 		Assert.Equal(new[] { 0f, 20, 0 }, Host.Vec(w[2], "rot"));
+		// Into wall_n at z 10, then along it.
+		Assert.Equal(new[] { 7.06f, 0.9f, 9.64f }, Host.Vec(w[3], "pos"));
 	}
 
 	[Fact]

@@ -19,9 +19,9 @@ public class TourTests {
 
 	[Fact]
 	public void TheCommentIsKeptOnThePointAndThePauseScreenClosesOrIsClosed() {
-		string o = Host.Edit("exhibition/edit/tour-comment", Fpc + NewPoint + "send BrowserCom ExternalComment_add first\\nsecond\nframes 1\n" + Points
+		string o = Host.Edit("exhibition/edit/tour-comment", Fpc + NewPoint + Walk + "send BrowserCom ExternalComment_add first\\nsecond\nframes 1\n" + Points
 			+ "\ndump FIND_Pause/PauseScreen\nget - Support.lockInputs\n" + NewPoint + "on PauseScreen\nclick\ndump FIND_Pause/PauseScreen\nget - Support.lockInputs");
-		Assert.Contains("comment=first\nsecond}]", o);
+		Assert.Contains("[{position=(0.0, 0.9, -2.0), rotation=(0.0, 0.0, 0.0, 1.0), audio=0, comment=first\nsecond}]", o);
 		Assert.All(Host.Answers(o, "dump FIND_Pause/PauseScreen"), d => Assert.Contains("active=False", d));
 		Assert.All(Host.Answers(o, "get - Support.lockInputs"), d => Assert.Equal("False", d));
 		Assert.Contains("> click\npage: GUI.HideComment()", o);

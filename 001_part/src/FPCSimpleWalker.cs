@@ -37,9 +37,9 @@ public class FPCSimpleWalker : MonoBehaviour
 		// rotation.
 		transform.localRotation = originalRotation * q;
 		
-		//walk along the heading with the axes and the move buttons, held on the floor
+		//walk along the heading with the axes and the move buttons, held on the floor and while inputs are locked
 		if(grounded)
-			moveDirection = transform.TransformDirection(new Vector3(Input.GetAxis("Horizontal") + dirx, 0, Input.GetAxis("Vertical") + diry)) * speed;
+			moveDirection = Support.lockInputs ? Vector3.zero : transform.TransformDirection(new Vector3(Input.GetAxis("Horizontal") + dirx, 0, Input.GetAxis("Vertical") + diry)) * speed;
 		moveDirection.y -= gravity * Time.deltaTime;
 		grounded = (controller.Move(moveDirection * Time.deltaTime) & CollisionFlags.Below) != 0;
 		

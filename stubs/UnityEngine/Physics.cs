@@ -41,7 +41,9 @@ namespace UnityEngine {
 		internal override Vector3 LocalSize { get { return size; } }
 	}
 
-	// A box as wide as the capsule; Move stands it on the first solid collider below its centre.
+	// A box as wide as the capsule; Move keeps its x and z apart where the moved box meets no solid
+	// collider of another object, so it slides along walls, and stands it on the first solid collider
+	// below its centre.
 	public class CharacterController : Collider {
 		public float height = 2, radius = 0.5f;
 		public Vector3 center = Vector3.zero;
@@ -49,7 +51,9 @@ namespace UnityEngine {
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return new Vector3(radius * 2, height, radius * 2); } }
 		public CollisionFlags Move(Vector3 motion) {
-			transform.position += motion;
+			Slide(new Vector3(motion.x, 0, 0));
+			Slide(new Vector3(0, 0, motion.z));
+			transform.position += Vector3.up * motion.y;
 			Vector3 mid = transform.TransformPoint(center);
 			float half = height * 0.5f * transform.lossyScale.y;
 			RaycastHit hit;
@@ -57,6 +61,13 @@ namespace UnityEngine {
 			if (!isGrounded) return CollisionFlags.None;
 			transform.position += Vector3.up * (hit.point.y + half - mid.y);
 			return CollisionFlags.Below;
+		}
+		// The capsule's upright box, its bottom lifted a little so the floor it stands on doesn't stop it.
+		void Slide(Vector3 step) {
+			transform.position += step;
+			Vector3 s = transform.lossyScale;
+			Bounds b = new Bounds(transform.TransformPoint(center) + Vector3.up * 0.01f, new Vector3(radius * 2 * s.x, height * s.y - 0.02f, radius * 2 * s.z));
+			if (Physics.Colliders().Any(c => c.go != go && !c.isTrigger && Physics.Overlap(c.bounds, b))) transform.position -= step;
 		}
 	}
 
@@ -124,7 +135,7 @@ namespace UnityEngine {
 			if (ignore) ignored.Add(Key(a, b)); else ignored.Remove(Key(a, b));
 		}
 
-		static bool Overlap(Bounds a, Bounds b) {
+		internal static bool Overlap(Bounds a, Bounds b) {
 			for (int i = 0; i < 3; i++)
 				if (a.min[i] >= b.max[i] || b.min[i] >= a.max[i]) return false;
 			return true;
