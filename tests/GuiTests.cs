@@ -3,7 +3,7 @@ public class GuiTests {
 	[Fact]
 	public void TheArtStripShowsTheImagesScrollsWhenTheyOverflowAndGivesOneToHang() {
 		string o = Host.Edit("exhibition/edit/strip", "dump ArtAsset(Clone)\ndump bg\non ScollHandle\npress\nframes 1\nmouse 600 8\nframes 2\nrelease\nframes 1\ndump ArtAsset(Clone)\ndump ScollHandle\n"
-			+ "mouse 100 60\npress\nframes 2\ntagged Artwork\nget AssetBrowser AssetBrowser.ArtList\ndump ArtAsset(Clone)\ndump ScollHandle");
+			+ "mouse 100 60\npress\nframes 2\ntagged Artwork\nget AssetBrowser AssetBrowser.ArtList\ndump ArtAsset(Clone)\ndump ScollHandle\non hang_n\nframes 3\nrelease\nframes 2\ndump 1");
 		string[] first = Host.Answers(o, "dump ArtAsset(Clone)"), handle = Host.Answers(o, "dump ScollHandle");
 		Assert.Equal(new[] { 8f, 24, 168, 84 }, Host.Vec(first[0], "rect"));
 		Assert.Equal(new[] { 0f, 16, 1024, 100 }, Host.Vec(Host.Answer(o, "dump bg"), "rect"));
@@ -13,6 +13,7 @@ public class GuiTests {
 		Assert.Equal(6, Host.Answer(o, "get AssetBrowser AssetBrowser.ArtList").Split(",").Length);
 		Assert.Equal(new[] { 8f, 8, 168, 84 }, Host.Vec(first[2], "rect"));
 		Assert.Contains("enabled=False", handle[1]);
+		Assert.Contains("scale=(1.00, 1.00, 1.00)", Host.Answer(o, "dump 1"));
 	}
 
 	[Fact]
@@ -64,9 +65,11 @@ public class GuiTests {
 	}
 
 	[Fact]
-	public void TheSpotShowsAndIsSaved() {
+	public void TheSpotShowsIsSavedAndToggledWhenOpenedAgain() {
 		string o = Host.Edit("exhibition/edit/spot", Host.Hang("art2", "80x120", "on hang_n") + "send art2 ToggleSpotlight true\ndump art2/Spot\nsend BrowserCom ExternalSave\nframes 8");
 		Assert.Contains("active=True", Host.Answer(o, "dump art2/Spot"));
 		Assert.Contains("<spot>true</spot>", File.ReadAllText(Path.Combine(Host.ServerData, "spot.xml")));
+		o = Host.Edit("exhibition/edit/spot", "frames 5\ndump art2/Spot\nsend art2 ToggleSpotlight false\ndump art2/Spot");
+		Assert.Equal(new[] { "True", "False" }, Host.Answers(o, "dump art2/Spot").Select(d => d.Split("active=")[1].Split(' ')[0]));
 	}
 }

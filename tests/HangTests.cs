@@ -2,10 +2,10 @@
 public class HangTests {
 	[Fact]
 	public void ArtFromThePageFillsTheDropBoxAndReleasesTheArtBefore() {
-		string o = Host.Edit("exhibition/edit/drop", "send BrowserCom LoadAsset size=120x80&art1\nframes 3\nsend BrowserCom LoadAsset size=80x120&art2\nframes 3\ndump DropboxAsset\ndump FIND_art_bg\nget DropboxAsset BrowserArt.id");
+		string o = Host.Edit("exhibition/edit/drop", "send BrowserCom LoadAsset size=120x80&art1\nframes 3\nsend BrowserCom LoadAsset size=80x120&art2\nframes 3\ndump DropboxAsset\ndump FIND_art_bg\nget DropboxAsset BrowserArt.id\nsend BrowserCom LoadAsset size=120x0&art3\nframes 3\ndump FIND_art_bg");
 		Assert.Contains("page: GUI.ReleaseAsset(art1)", o);
 		Assert.Equal(new[] { 11f, 9, 60, 90 }, Host.Vec(Host.Answer(o, "dump DropboxAsset"), "rect"));
-		Assert.Equal(new[] { 6f, 2, 72, 102 }, Host.Vec(Host.Answer(o, "dump FIND_art_bg"), "rect"));
+		Assert.All(Host.Answers(o, "dump FIND_art_bg"), d => Assert.Equal(new[] { 6f, 2, 72, 102 }, Host.Vec(d, "rect")));
 		Assert.Equal("art2", Host.Answer(o, "get DropboxAsset BrowserArt.id"));
 	}
 
@@ -43,7 +43,7 @@ public class HangTests {
 			+ "on Button9\nclick\ndump Button9\non art1\npress\nframes 2\nmouse 560 600\nframes 3\ndump art1");
 		string[] art = Host.Answers(o, "dump art1");
 		Assert.Equal(1.52f, Host.Vec(art[0], "pos")[1], 2);
-		Assert.Contains(Host.Block(o, "lines"), l => l.StartsWith("GL ") && l.Split("1.52").Length == 3 && !l.Contains("RGBA(0.100"));
+		Assert.Contains(Host.Block(o, "lines"), l => l.StartsWith("GL ") && l.Split("1.52").Length == 3 && l.EndsWith("RGBA(0.100, 0.300, 1.000, 1.000)"));
 		Assert.Contains("texture=guides_off", Host.Answer(o, "dump Button9"));
 		Assert.Equal(1.59f, Host.Vec(art[1], "pos")[1], 2);
 	}

@@ -111,7 +111,7 @@ public class GLDrawing : MonoBehaviour
 	}
 
 	ArrayList guides = new ArrayList();
-	Color guideColor;
+	Color guideColor = new Color (0.1f, 0.3f, 1.0f, 1.0f);
 	Color activeColor;
 	/// <summary>
 	/// Scale for stretching each guide edge; with k = 100 the drawn line reaches 100 edge lengths

@@ -1197,12 +1197,11 @@ public partial class HangTool : MonoBehaviour {
 		// GET WIDTH AND HEIGHT
 		Vector3 I = GetKeyDouble(s[0]);
 
-		// Zero width or height yields a frame but does not stop the coroutine; loading goes on
-		// after it.
+		// Zero width or height: nothing is loaded.
 		if(I.x == 0 || I.y == 0)
 		{
 
-			yield return 0;
+			yield break;
 
 		}
 

@@ -327,7 +327,7 @@ public class SceneManager : MonoBehaviour {
 		mesh.renderer.material.SetTexture("_Tex", _tex);
 		tmpArt.name = _art.id;
 		
-		Transform tmpSpot = tmpArt.FindChild("Spot");	tmpSpot.gameObject.active = false;
+		Transform tmpSpot = tmpArt.FindChild("Spot");	tmpArtScr.spotMesh = tmpSpot;	tmpArtScr.ToggleSpotlight(_art.spot);
 		
 		// Marks the artwork's position on the overview map with a particle.
 		pe.Emit(_art.position, Vector3.zero, pe.minSize, 100, Color.white);

@@ -175,7 +175,7 @@ static class Scenes {
 		ab.bg = Tex("strip_bg", 1024, 100); ab.scrollHandle = Tex("scroll_handle", 64, 16); ab.scrollBg = Tex("scroll_bg", 1024, 16);
 		ab.marg = new Vector2(8, 8);
 		GUITexture thumb = Gui("ArtAsset", null, 0, 0, 10, 10);
-		Add<BrowserArt>(thumb.gameObject);
+		Add<BrowserArt>(thumb.gameObject).size = new Vector3(100, 100, 0.1f);
 		ab.ArtAssetPrefab = Prefab(thumb);
 
 		GUITexture dropBg = Gui("FIND_art_bg", root, 6, 2, 100, 100, 0.5f);
