@@ -51,15 +51,15 @@ public class MoveTests {
 
 	[Fact]
 	public void TheMinimapMarksThePointAndAClickMovesTheOverviewOrPlacesTheWalker() {
-		string o = Host.Edit("exhibition/edit/map", "mouse 964 708\nframes 2\ndump MouseOnMap\nget MouseOnMap MeshRenderer.material.colors\nclick\nseconds 1.5\n" + Mover
+		string o = Host.Edit("exhibition/edit/map", "mouse 964 678\nframes 2\ndump MouseOnMap\nget MouseOnMap MeshRenderer.material.colors\nclick\nseconds 1.5\n" + Mover
 			+ "\nmouse 1010 708\nframes 2\ndump MouseOnMap\nclick\nseconds 1.5\n" + Mover + "\non Pov\nclick\nseconds 1.6\nmouse 864 608\nclick\nframes 2\ndump SimpleFPC");
 		string[] mark = Host.Answers(o, "dump MouseOnMap");
-		Assert.Equal(new[] { 5.5f, 29, 7.33f }, Host.Vec(mark[0], "pos"));
+		Assert.Equal(new[] { 5.5f, 29, 2.2f }, Host.Vec(mark[0], "pos"));
 		Assert.StartsWith("[[_TintColor, RGBA(1.000, 0.000, 0.000,", Host.Answer(o, "get MouseOnMap MeshRenderer.material.colors"));
 		Assert.Contains("active=False", mark[1]);
 		string[] m = Host.Answers(o, Mover);
-		Assert.Equal(new[] { 5.5f, 4, 7.33f }, Host.Vec(m[0], "pos"));
+		Assert.Equal(new[] { 5.5f, 4, 2.2f }, Host.Vec(m[0], "pos"));
 		Assert.Equal(m[0], m[1]);
-		Assert.Equal(new[] { -5.5f, 0.9f, -7.33f }, Host.Vec(Host.Answer(o, "dump SimpleFPC"), "pos"));
+		Assert.Equal(new[] { -5.5f, 0.9f, -5.5f }, Host.Vec(Host.Answer(o, "dump SimpleFPC"), "pos"));
 	}
 }

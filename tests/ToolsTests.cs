@@ -131,12 +131,19 @@ public class ToolsTests {
 	}
 
 	[Fact]
-	public void StreamAdditiveSceneLoadsTheSceneFromDiskAndUnloads() {
+	public void StreamAdditiveSceneLoadsTheSceneFromDiskAndUnloadsOrShowsTheError() {
 		string o = Tools("frames 1\nmouse 100 698\nclick\ngui\ndump AdditiveScene\nclick\ngui\nget Streamer StreamAdditiveScene.assetBundle", "--platform editor");
 		Assert.Contains("Label \"100%\" (x:0.00, y:60.00,", o);
 		Assert.Contains("Button \"Unload Resource\" (x:40.00, y:60.00,", o);
 		Assert.StartsWith("AdditiveScene active=True", Host.Answer(o, "dump AdditiveScene"));
 		Assert.Contains("Button \"Download packed_resource.unity3d\" (x:0.00, y:60.00,", o.Substring(o.LastIndexOf("> gui")));
 		Assert.Equal("null", Host.Answer(o, "get Streamer StreamAdditiveScene.assetBundle"));
+
+		string p = Host.Project();
+		File.Delete(Path.Combine(p, "packed_resource.unity3d"));
+		o = Tools("frames 1\nmouse 100 698\nclick\ngui\ndump AdditiveScene", "--platform editor", p);
+		Assert.StartsWith("Label \"Couldn't open file ", Host.Block(o, "gui")[1]);
+		Assert.Contains("Level 'AdditiveScene' couldn't be loaded", o);
+		Assert.Equal("error: no object AdditiveScene", Host.Answer(o, "dump AdditiveScene"));
 	}
 }

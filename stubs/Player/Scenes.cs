@@ -119,6 +119,7 @@ static class Scenes {
 		c.transform.localRotation = Quaternion.Euler(90, 0, 0);
 		c.orthographic = true;
 		c.orthographicSize = 11;
+		c.aspect = 1;
 		c.enabled = false;
 		return m;
 	}
@@ -375,6 +376,6 @@ static class Scenes {
 		Engine.assets["packed_resource.unity3d"] = Prefab(Obj("PackedResource"));
 		GameObject additive = Obj("AdditiveScene");
 		Box("AdditiveCube", additive.transform, Vector3.zero, Vector3.one, 0, true);
-		Engine.assets["AdditiveScene"] = Prefab(additive);
+		Engine.assets["packed_resource.unity3d/AdditiveScene"] = Prefab(additive);
 	}
 }

@@ -45,10 +45,11 @@ namespace UnityEngine {
 		public static string dataPath { get { return data; } }
 		public static string absoluteURL { get { return url; } }
 		public static void ExternalCall(string functionName, params object[] args) { if (page != null) page(functionName, args); }
-		// Loads the scene object the host registered under that name.
+		// Loads the scene object the host registered under that name, or under "<bundle file>/<name>" once
+		// that bundle is loaded.
 		public static void LoadLevelAdditive(string name) {
-			Object scene;
-			if (Engine.assets.TryGetValue(name, out scene)) Object.Instantiate(scene).name = name;
+			Object scene = null;
+			if (Engine.assets.TryGetValue(name, out scene) || AssetBundle.loaded.Any(b => Engine.assets.TryGetValue(b + "/" + name, out scene))) Object.Instantiate(scene).name = name;
 			else Debug.Log("Level '" + name + "' couldn't be loaded");
 		}
 	}

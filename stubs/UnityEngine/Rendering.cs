@@ -13,8 +13,10 @@ namespace UnityEngine {
 		public RenderTexture targetTexture;
 		bool customProjection;
 		Matrix4x4 projection;
+		float ownAspect;
 
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		// The screen's, until one is set.
+		public float aspect { get { return ownAspect > 0 ? ownAspect : (float)Screen.width / Screen.height; } set { ownAspect = value; } }
 		public Matrix4x4 projectionMatrix {
 			get {
 				if (customProjection) return projection;

@@ -78,12 +78,15 @@ namespace UnityEngine {
 	}
 
 	public class AssetBundle : Object {
+		internal static readonly HashSet<string> loaded = new HashSet<string>();
 		Object main;
 		public Object mainAsset { get { return main; } }
-		public void Unload(bool unloadAllLoadedObjects) { main = null; }
+		public void Unload(bool unloadAllLoadedObjects) { main = null; loaded.Remove(name); }
 		internal static AssetBundle For(string file) {
 			Object o;
-			return Engine.assets.TryGetValue(file, out o) ? new AssetBundle { main = o, name = file } : null;
+			if (!Engine.assets.TryGetValue(file, out o)) return null;
+			loaded.Add(file);
+			return new AssetBundle { main = o, name = file };
 		}
 	}
 
