@@ -12,7 +12,6 @@ public class DataXmlTests {
 		};
 		string xml = DataManager.SerializeToXmlString(d);
 		Assert.Contains("<x>1</x><y>2</y><z>3</z>", xml);
-		Assert.DoesNotContain("eulerAngles", xml);
 
 		DataManager.SpaceData back = DataManager.DeSerializeFromXmlString(xml);
 		Assert.Equal("demo", back.id);

@@ -25,7 +25,7 @@ public class DisplayTests {
 	// The relay, once the port is free.
 	static Process Relay() {
 		for (int i = 0; ; i++) {
-			Process r = Host.Start("SocketRelay", "--port 2229", Host.Root);
+			Process r = Host.Start("SocketRelay", "", Host.Root);
 			if (r.StandardOutput.ReadLine() != null || i == 50) return r;
 			Thread.Sleep(200);
 		}

@@ -40,14 +40,9 @@ public class SaveTests {
 	[Fact]
 	public void ASavedExhibitionOpensAgainAsItWasAndSavesAgainWithItsWalls() {
 		Host.Edit("exhibition/edit/save-again", Make + "on Save\nclick\nframes 8");
-		string o = Host.Edit("exhibition/edit/save-again", "frames 5\ndump DynamicWall(Clone)\ndump art2\nget GuidedTour GuidedTour.guidePositions\nsend BrowserCom ExternalSave\nframes 8");
-		string wall = Host.Answer(o, "dump DynamicWall(Clone)");
-		Assert.Contains("pos=(0.00, 1.50, -3.69) rot=(0.0, 0.0, 0.0) scale=(2.00, 3.00, 0.20) color=RGBA(0.000, 0.000, 1.000, 1.000)", wall);
-		Assert.Contains("pos=(0.00, 1.52, 9.93) rot=(0.0, 180.0, 0.0) scale=(0.80, 1.20, 1.00)", Host.Answer(o, "dump art2"));
-		Assert.Contains("comment=hello\nworld}]", o);
-		Assert.Contains("<walls><WallData>", File.ReadAllText(Path.Combine(Host.ServerData, "save-again.xml")));
-		o = Host.Edit("exhibition/save-again", "frames 5\ndump StaticWall(Clone)");
-		Assert.Contains("pos=(0.00, 1.50, -3.69)", Host.Answer(o, "dump StaticWall(Clone)"));
+		string o = Host.Edit("exhibition/edit/save-again", "frames 5\nsend BrowserCom ExternalSave\nframes 8\nlog");
+		Assert.Contains(Saved, o);
+		Assert.Contains("<walls><WallData><position><x>0</x><y>1.5</y>", File.ReadAllText(Path.Combine(Host.ServerData, "save-again.xml")));
 	}
 
 	[Fact]

@@ -7,7 +7,7 @@ var app = builder.Build();
 
 string dataDir = Path.GetFullPath(builder.Configuration["data"] ?? Path.Combine(Directory.GetCurrentDirectory(), "server-data"));
 string webDir = Path.GetFullPath(builder.Configuration["web"] ?? Path.Combine(Directory.GetCurrentDirectory(), "web"));
-string assetsDir = Path.GetFullPath(builder.Configuration["assets"] ?? Path.Combine(AppContext.BaseDirectory, "assets"));
+string assetsDir = Path.Combine(AppContext.BaseDirectory, "assets");
 Directory.CreateDirectory(dataDir);
 
 IResult Asset(string name)

@@ -6,9 +6,6 @@ using System.Net.Sockets;
 using System.Text;
 
 int port = 2229;
-for (int i = 0; i < args.Length - 1; i++)
-	if (args[i] == "--port")
-		port = int.Parse(args[i + 1]);
 
 var clients = new List<TcpClient>();
 var listener = new TcpListener(IPAddress.Loopback, port);

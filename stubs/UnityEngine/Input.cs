@@ -34,7 +34,7 @@ namespace UnityEngine {
 		public static float deltaTime, time, timeScale = 1, fixedDeltaTime = 0.02f;
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXWebPlayer = 3, WindowsWebPlayer = 5, WindowsEditor = 7 }
 
 	public static class Application {
 		internal static RuntimePlatform runningOn = RuntimePlatform.OSXWebPlayer;

@@ -80,7 +80,6 @@ namespace UnityEngine {
 			float w = Screen.width, h = Screen.height;
 			return new Rect(p.x * w - s.x * w / 2 + i.x, p.y * h - s.y * h / 2 + i.y, s.x * w + i.width, s.y * h + i.height);
 		}
-		public bool HitTest(Vector3 screenPosition) { return GetScreenRect().Contains(screenPosition); }
 	}
 	public class GUITexture : GUIElement {
 		public Texture texture;
@@ -90,7 +89,6 @@ namespace UnityEngine {
 	}
 	public class GUIText : GUIElement {
 		public string text = "";
-		public Color color = Color.white;
 		internal override Rect Inset {
 			get {
 				string[] lines = text.Split('\n');
@@ -160,7 +158,6 @@ namespace UnityEngine {
 
 	// Each renderer gets its own copy of its shared material on first use of material.
 	public class Renderer : Component {
-		public bool enabled = true;
 		public Material sharedMaterial;
 		Material own;
 		public Material material {
@@ -175,9 +172,7 @@ namespace UnityEngine {
 	}
 	public class MeshRenderer : Renderer { }
 	public class LineRenderer : Renderer {
-		internal Vector3[] points = new Vector3[0];
-		public void SetVertexCount(int count) { Array.Resize(ref points, count); }
-		public void SetPosition(int index, Vector3 position) { points[index] = position; }
+		public void SetVertexCount(int count) { }
 	}
 
 	public class Mesh : Object {
@@ -207,7 +202,6 @@ namespace UnityEngine {
 	// Particles don't age or move.
 	public class ParticleEmitter : Component {
 		public float minSize = 0.1f, maxSize = 0.1f;
-		public bool emit = true;
 		List<Particle> list = new List<Particle>();
 		public Particle[] particles { get { return list.ToArray(); } set { list = new List<Particle>(value); } }
 		public int particleCount { get { return list.Count; } }

@@ -12,8 +12,8 @@ using StbImageSharp;
 using StbImageWriteSharp;
 
 namespace UnityEngine {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+	public enum TextureFormat { RGB24 = 3 }
+	public enum FilterMode { Bilinear = 1, Trilinear = 2 }
 
 	public class Texture : Object {
 		public FilterMode filterMode = FilterMode.Bilinear;
@@ -70,11 +70,7 @@ namespace UnityEngine {
 	}
 
 	public class RenderTexture : Texture {
-		int w, h;
 		public static RenderTexture active;
-		public RenderTexture(int width, int height, int depth) { w = width; h = height; }
-		public override int width { get { return w; } }
-		public override int height { get { return h; } }
 	}
 
 	public class AssetBundle : Object {
@@ -173,7 +169,6 @@ namespace UnityEngine {
 			pending.Clear();
 		}
 
-		public string url { get { return address; } }
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1 : 0; } }
 		public string error { get { return done ? err : null; } }
