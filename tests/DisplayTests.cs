@@ -39,18 +39,26 @@ public class DisplayTests {
 	static string Colour(string dump) { return Regex.Match(dump, "color=.*").Value; }
 
 	[Fact]
-	public void TheDisplayRetriesUntilTheRelayIsUpAndHandsOnEachMessage() {
-		Process d = Player("--scene display"), relay = null;
+	public void TheDisplayRetriesUntilTheRelayIsUpHandsOnEachMessageInAnyLocaleAndReconnects() {
+		Process d = Player("--scene display --culture da-DK"), relay = null;
 		try {
 			string o = Do(d, "frames 59\n" + Status + "\nframes 1\n" + Status);
 			Assert.Equal(new[] { "Connection refused. (0)", "Connection refused. (1)" }, Host.Answers(o, Status));
 			relay = Relay();
 			o = Do(d, "frames 59\n" + Status + "\nframes 2\n" + Status);
 			Assert.Equal(new[] { "Connection refused. (1)", "Connected to 127.0.0.1 : 2229" }, Host.Answers(o, Status));
-			Write("Color:wall_n:1x0x0\0Color:wall_s:0x1x0\0");
+			Write("Color:wall_n:1x0.5x0\0Color:wall_s:0x1x0\0");
 			o = Do(d, "sleep 300\nframes 1\n" + Walls + "wall_n\n" + Walls + "wall_s");
-			Assert.Equal("color=RGBA(1.000, 0.000, 0.000, 1.000)", Colour(Host.Answer(o, Walls + "wall_n")));
+			Assert.Equal("color=RGBA(1.000, 0.500, 0.000, 1.000)", Colour(Host.Answer(o, Walls + "wall_n")));
 			Assert.Equal("color=RGBA(0.000, 1.000, 0.000, 1.000)", Colour(Host.Answer(o, Walls + "wall_s")));
+
+			// The relay closes and comes back: the display connects again.
+			relay.Kill(); relay.WaitForExit();
+			relay = Relay();
+			Do(d, "frames 65");
+			Write("Color:wall_s:0x0x1\0");
+			o = Do(d, "sleep 300\nframes 1\n" + Walls + "wall_s");
+			Assert.Equal("color=RGBA(0.000, 0.000, 1.000, 1.000)", Colour(Host.Answer(o, Walls + "wall_s")));
 		} finally { d.Kill(); relay?.Kill(); relay?.WaitForExit(); }
 	}
 

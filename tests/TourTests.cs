@@ -6,7 +6,7 @@ public class TourTests {
 	[Fact]
 	public void ANewPointIsMadeAtTheWalkerAskedForACommentAndJoinedOnTheMap() {
 		string o = Host.Edit("exhibition/edit/tour-new", Fpc + NewPoint + "dump FIND_Pause/PauseScreen\nget - Support.lockInputs\n" + Points + "\n" + Map
-			+ "\nsend BrowserCom ExternalComment_add a\nframes 1\n" + Walk + NewPoint + Map + "\nget GuidedTour GuidedTour.lineMesh.vertices");
+			+ "\nsend BrowserCom ExternalComment_add a\nframes 1\nseconds 101\n" + Walk + NewPoint + Map + "\nget GuidedTour GuidedTour.lineMesh.vertices");
 		Assert.Contains("page: GUI.ShowCommentFormWithText()", o);
 		Assert.Contains("active=True", Host.Answer(o, "dump FIND_Pause/PauseScreen"));
 		Assert.Equal("True", Host.Answer(o, "get - Support.lockInputs"));
@@ -29,7 +29,9 @@ public class TourTests {
 
 	[Fact]
 	public void PrevAndNextGlideToTheNearestOrNeighbouringPointAndShowItsComment() {
-		Host.Save(Host.Sample("tour-travel"));
+		DataManager.SpaceData ex = Host.Sample("tour-travel");
+		ex.tour = ex.tour.Append(new DataManager.TourData { position = new UnityEngine.Vector3(0, 0.9f, 0.45f), rotation = UnityEngine.Quaternion.Euler(0, 90, 0), comment = "four" }).ToArray();
+		Host.Save(ex);
 		string o = Host.Edit("exhibition/edit/tour-travel", Fpc + "axis Horizontal 1\nseconds 1\naxis Horizontal 0\non Tour1\nclick\nseconds 1\ndump SimpleFPC\n"
 			+ "on PauseScreen\nclick\non Tour1\nclick\nseconds 0.4\ndump SimpleFPC\nseconds 1\ndump SimpleFPC\non PauseScreen\nclick\n" + Walk);
 		string[] fpc = Host.Answers(o, "dump SimpleFPC");
@@ -40,10 +42,17 @@ public class TourTests {
 		Assert.Contains("page: GUI.ShowCommentFormWithText(three)", o);
 		Assert.EndsWith("page: GUI.HideComment()\n> axis Vertical 0", o.Substring(0, o.LastIndexOf("> axis Vertical 0") + 17));
 
-		o = Host.Edit("exhibition/tour-travel", "on Next\nclick\nseconds 1\non Next\nclick\nseconds 1\ndump SimpleFPC");
+		o = Host.Edit("exhibition/tour-travel", "on Next\nclick\nseconds 1\non Next\nclick\nseconds 1\ndump SimpleFPC\non Next\nclick\nseconds 1\ndump SimpleFPC");
 		Assert.Contains("page: GUI.ShowComment(one{NL}two)", o);
 		Assert.Contains("page: GUI.ShowComment(three)", o);
-		Assert.Equal(new[] { 0f, 0.9f, 0 }, Host.Vec(Host.Answer(o, "dump SimpleFPC"), "pos"));
+		fpc = Host.Answers(o, "dump SimpleFPC");
+		Assert.Equal(new[] { 0f, 0.9f, 0 }, Host.Vec(fpc[0], "pos"));
+		Assert.Equal(new[] { 0f, 90, 0 }, Host.Vec(fpc[1], "rot"));
+	}
+
+	[Fact]
+	public void EachLineBreakOfACommentBecomesOneGivenMarker() {
+		Assert.Equal("a<br>b<br>c", Support.ReplaceLineBreaks("a\r\nb\nc", "<br>"));
 	}
 
 	[Fact]

@@ -48,14 +48,17 @@ public class WallTests {
 	}
 
 	[Fact]
-	public void APaletteColourDraggedOverAWallTintsItAndStaysWhereItIsLetGo() {
+	public void APaletteColourDraggedOverAWallTintsItAndStaysWhereItIsLetGoButNotOverThePalette() {
 		string o = Host.Edit("exhibition/edit/colour", "mouse 746 50\npress\nframes 2\nget ColorDrop GUITexture.color\non hang_n\nframes 2\ndump Walls/wall_n\n"
-			+ "mouse 512 200\nframes 2\ndump Walls/wall_n\non hang_n\nframes 2\nrelease\nframes 2\ndump Walls/wall_n\ntagged Untagged");
+			+ "mouse 512 200\nframes 2\ndump Walls/wall_n\non hang_n\nframes 2\nrelease\nframes 2\ndump Walls/wall_n\ntagged Untagged\n"
+			+ "mouse 760 50\npress\nframes 2\non hang_n\nframes 2\ndump Walls/wall_n\nmouse 760 50\nframes 2\nrelease\nframes 2\ndump Walls/wall_n");
 		Assert.Equal("RGBA(0.000, 0.000, 1.000, 1.000)", Host.Answer(o, "get ColorDrop GUITexture.color"));
 		string[] wall = Host.Answers(o, "dump Walls/wall_n");
 		Assert.EndsWith("color=RGBA(0.000, 0.000, 1.000, 1.000)", wall[0]);
 		Assert.EndsWith("color=RGBA(1.000, 1.000, 1.000, 1.000)", wall[1]);
 		Assert.EndsWith("color=RGBA(0.000, 0.000, 1.000, 1.000)", wall[2]);
+		Assert.EndsWith("color=RGBA(1.000, 1.000, 0.000, 1.000)", wall[3]);
+		Assert.EndsWith("color=RGBA(0.000, 0.000, 1.000, 1.000)", wall[4]);
 		Assert.DoesNotContain("ColorDrop", Host.Answer(o, "tagged Untagged"));
 	}
 }

@@ -49,6 +49,7 @@ public class AddWall : MonoBehaviour {
 		Color c = guiTexture.color;
 		float t = 0;
 		float fn = 0.25f;
+		guiTexture.enabled = true;
 		while (t < fn) {
 			c.a = Mathf.Lerp(0, 1, t / fn);
 			guiTexture.color = c;

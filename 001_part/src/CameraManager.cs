@@ -57,7 +57,7 @@ public class CameraManager : MonoBehaviour		// Controller for everything that re
     {
         PopulateVars();
         pos = camBirdseyeMover.position;
-        zoom = camBirdseye.camera.fieldOfView;
+        zoom = -camBirdseye.localPosition.z;
         bounds = camBirdseyeBounds.collider.bounds;
     }
     
@@ -139,6 +139,7 @@ public class CameraManager : MonoBehaviour		// Controller for everything that re
         _pos.y = 4;
         _pos = Vector3.Max(_pos, bounds.min);
         _pos = Vector3.Min(_pos, bounds.max);
+        StopCoroutine("MoveToPosition");
         StartCoroutine("MoveToPosition", _pos);
     }
     
@@ -459,8 +460,9 @@ public class CameraManager : MonoBehaviour		// Controller for everything that re
     IEnumerator FadeObjects(float _target)
     {
         Component[] cc = fadeObjects.GetComponentsInChildren(typeof(Renderer));
-        // Requires at least one Renderer under fadeObjects. The first one's colour, with its
-        // alpha, is applied to all of them.
+        // Nothing to fade when no Renderer under fadeObjects is active. The first one's colour,
+        // with its alpha, is applied to all of them.
+        if (cc.Length == 0) yield break;
         Color targetColor = ((Renderer)cc[0]).material.color;
         while (Mathf.Abs(targetColor.a - _target) > 0.05f)
         {

@@ -68,11 +68,13 @@ public class ColorPicker : MonoBehaviour
 			}
 			else
 			{
-				// Releasing over the palette cancels the drag without sending any colour.
+				// Releasing over the palette cancels the drag without sending any colour, and the
+				// tinted wall gets its saved colour back.
 				if(dragging)		//stop drag, reset gameobject
 				{
 					dragging = false;
 					
+					if(wall != null) wall.renderer.material.color = wallColor;		//clear color
 					wall = null;
 					
 					Destroy(dropGo);

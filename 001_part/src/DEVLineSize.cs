@@ -4,6 +4,7 @@ public class DEVLineSize : MonoBehaviour
 {
 	LineRenderer lr;
 	Vector3 p0, p1;
+	Mesh m;
 	public Material guildeLineMaterial;
 	
 	void Start()
@@ -32,7 +33,7 @@ public class DEVLineSize : MonoBehaviour
 		float size = 0.002f;
 
 		//create plane mesh quad
-		Mesh m = new Mesh ();
+		if(!m) m = new Mesh ();
 		Vector3[] v = new Vector3[4];
 		int[] t = new int[6] {0,1,2,2,3,0};
 

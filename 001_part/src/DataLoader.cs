@@ -122,6 +122,7 @@ public class DataLoader : MonoBehaviour {
     	// Encode texture into PNG
     	
     	screenshot = tex.EncodeToPNG();
+    	Destroy(tex);
 		
     	yield return 0;
         // Cleared only after the PNG is encoded, so the camera manager stays in transition for the

@@ -322,9 +322,9 @@ public partial class DataManager : MonoBehaviour {
 
     public static void SerializeToXmlFile(SpaceData d, string fileName, bool compress) {
         SerializeToXmlFile(d, fileName);
-        // Writes a second, whitespace-stripped copy named fileName plus "-compressed.xml"; the
-        // original file is kept.
-        _compressFile(fileName);
+        // With compress, writes a second, whitespace-stripped copy named fileName plus
+        // "-compressed.xml"; the original file is kept.
+        if (compress) _compressFile(fileName);
     }
 
     public static string SerializeToXmlString(SpaceData d) {
@@ -344,10 +344,11 @@ public partial class DataManager : MonoBehaviour {
             return new SpaceData(); // load defaults on all arrays
         }
         var deserializer = new XmlSerializer(typeof(SpaceData));
-        var file = File.OpenText(fileName);
-        var d = (SpaceData)deserializer.Deserialize(XmlReader.Create(file, _safeXmlSettings()));
-        file.Close();
-        return d;
+        using (var file = File.OpenText(fileName)) {
+            var d = (SpaceData)deserializer.Deserialize(XmlReader.Create(file, _safeXmlSettings()));
+            file.Close();
+            return d;
+        }
     }
 
     public static SpaceData DeSerializeFromXmlString(string s) {

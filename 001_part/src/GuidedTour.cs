@@ -273,6 +273,7 @@ public partial class GuidedTour : MonoBehaviour
 		
 		// Snaps exactly onto the target, since the loop can stop before i reaches 1.
 		FPC.position			= currentTarget.position;
+		FPC.rotation			= currentTarget.rotation;
 		f.turnRotation			= 0;
 		// Resets the walker's base rotation so its own turning continues from the new pose.
 		f.originalRotation		= FPC.localRotation;
@@ -299,7 +300,7 @@ public partial class GuidedTour : MonoBehaviour
 	
 	private void AddPointOnMap(Vector3 _p)
 	{	
-		GuidedTourParticles.Emit(_p, Vector3.zero, GuidedTourParticles.minSize, 100, Color.white);
+		GuidedTourParticles.Emit(_p, Vector3.zero, GuidedTourParticles.minSize, Mathf.Infinity, Color.white);
 		
 		UpdateParticlesOnMap();
 		UpdateMapLines();

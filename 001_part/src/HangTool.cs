@@ -619,6 +619,10 @@ public partial class HangTool : MonoBehaviour {
 		// GRAB PARTICLES ARRAY
 		Particle[] p = ArtOnMapParticles.particles;
 
+		// THE LAST PARTICLE TAKES THE SLOT OF THE ARTWORK'S OWN, IF IT HAS ONE
+		for(int i=0;i<p.Length;i++)
+			if(p[i].position == _art.position) { p[i] = p[p.Length-1]; break; }
+
 		// CREATE NEW ARRAY
 		Particle[] newP = new Particle[ArtOnMapParticles.particleCount - 1];
 
@@ -638,7 +642,7 @@ public partial class HangTool : MonoBehaviour {
 	public void AddArtToMap(Transform _art)
 	{
 
-		ArtOnMapParticles.Emit(_art.position, Vector3.zero, ArtOnMapParticles.minSize, 100.0f, Color.white);
+		ArtOnMapParticles.Emit(_art.position, Vector3.zero, ArtOnMapParticles.minSize, Mathf.Infinity, Color.white);
 
 	}
 

@@ -196,8 +196,8 @@ public class SceneManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Bundles are read from Resources next to the player data. On any other platform this returns
-	/// null.
+	/// Web players read the bundles from Resources next to the player data, other platforms from
+	/// Resources in the project folder.
 	/// </summary>
 	WWW DownloadResource(string _resource) {
 		statusTxt = GetDescriptFromResourceName(_resource);
@@ -206,10 +206,9 @@ public class SceneManager : MonoBehaviour {
 		if (Application.platform == RuntimePlatform.OSXWebPlayer ||
 			Application.platform == RuntimePlatform.WindowsWebPlayer) {
 			return new WWW(Application.dataPath + "/" + _resource);
-		} else if (Application.platform == RuntimePlatform.OSXEditor) {
+		} else {
 			return new WWW("file://" + Application.dataPath + "/../" + _resource);
 		}
-		return null;
 	}
 
 	void InstantiateBundle(GameObject _mainAsset, string _name, Transform _parent) {
@@ -330,7 +329,7 @@ public class SceneManager : MonoBehaviour {
 		Transform tmpSpot = tmpArt.FindChild("Spot");	tmpArtScr.spotMesh = tmpSpot;	tmpArtScr.ToggleSpotlight(_art.spot);
 		
 		// Marks the artwork's position on the overview map with a particle.
-		pe.Emit(_art.position, Vector3.zero, pe.minSize, 100, Color.white);
+		pe.Emit(_art.position, Vector3.zero, pe.minSize, Mathf.Infinity, Color.white);
 		if (HangTool.instance)
 			tmpArt.parent = HangTool.instance.artParent;
 		

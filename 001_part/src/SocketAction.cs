@@ -29,7 +29,7 @@ public class SocketAction : MonoBehaviour {
         if(lastArtwork) {
           PlaceArtwork(lastArtwork, split[2], split[4]);
         }
-      } else if (lastArtwork.name == name) {
+      } else if (lastArtwork.name == split[1]) {
         PlaceArtwork(lastArtwork, split[2], split[4]);
       } else {
         GameObject go = GameObject.Find(split[1]);
@@ -136,9 +136,8 @@ public class SocketAction : MonoBehaviour {
       // does not throw.
       try
       {
-          // Convert.ToSingle uses the current culture, so the decimal separator depends on the
-          // host locale.
-          ret = System.Convert.ToSingle(stringVal);
+          // A decimal comma reads as a point, so the value is the same whatever the host locale.
+          ret = System.Convert.ToSingle(stringVal.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
       }
       catch
       {

@@ -55,6 +55,7 @@ public class SocketListener : MonoBehaviour
 
   private void OnConnect()
   {
+    if (m_Socket != null) m_Socket.Close();
     m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
     // The address must be a literal IP, because Parse throws on a hostname and this line is
     // outside the try.
@@ -158,6 +159,8 @@ public class SocketListener : MonoBehaviour
 
           try {
             int read = socket.Receive(data);
+            // Nothing read means the host closed the connection; closed here, it is retried in Update.
+            if (read == 0) socket.Close();
             for (int i=0; i<read; i++)
               m_ByteBuffer.Add(data[i]);
           }

@@ -247,9 +247,10 @@ public class Support : MonoBehaviour {
 	
 	// replaces line breaks in string with some replacement //
 	public static string ReplaceLineBreaks(string lines, string replacement) {
-		// "\r\n" becomes "\n\n" and so yields two markers.
+		// "\r\n", "\r" and "\n" each count as one line break.
+		lines = lines.Replace("\r\n", "\n");
 		lines = lines.Replace("\r", "\n");
-		lines = lines.Replace("\n", "{NL}");
+		lines = lines.Replace("\n", replacement);
 		return lines;
 	} // ReplaceLineBreaks
 	

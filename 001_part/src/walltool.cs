@@ -694,8 +694,6 @@ public class WallTool : MonoBehaviour
 		helper.AddComponent(typeof(BoxCollider));
 		helper.collider.isTrigger = true;
 		
-		helper.AddComponent(typeof(WallCheck));
-			
 		WallCheck script = (WallCheck)helper.AddComponent(typeof(WallCheck));
 		script.generateHelpers = true;
 	

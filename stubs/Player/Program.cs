@@ -29,6 +29,7 @@ static class Player {
 				case "--screen": Screen.width = int.Parse(v.Split('x')[0]); Screen.height = int.Parse(v.Split('x')[1]); break;
 				case "--scene": scene = v; break;
 				case "--project": project = Path.GetFullPath(v); break;
+				case "--culture": CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo(v); break;
 				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 			}
 		}

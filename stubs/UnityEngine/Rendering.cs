@@ -199,14 +199,21 @@ namespace UnityEngine {
 		public float size, energy;
 		public Color color;
 	}
-	// Particles don't age or move.
+	// Particles don't move; each loses energy as time passes and is gone when it has none left.
 	public class ParticleEmitter : Component {
 		public float minSize = 0.1f, maxSize = 0.1f;
 		List<Particle> list = new List<Particle>();
-		public Particle[] particles { get { return list.ToArray(); } set { list = new List<Particle>(value); } }
-		public int particleCount { get { return list.Count; } }
+		float aged;
+		List<Particle> Live() {
+			float dt = Time.time - aged;
+			aged = Time.time;
+			if (dt > 0) list = list.Select(p => { p.energy -= dt; return p; }).Where(p => p.energy > 0).ToList();
+			return list;
+		}
+		public Particle[] particles { get { return Live().ToArray(); } set { Live(); list = new List<Particle>(value); } }
+		public int particleCount { get { return Live().Count; } }
 		public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color) {
-			list.Add(new Particle { position = pos, velocity = velocity, size = size, energy = energy, color = color });
+			Live().Add(new Particle { position = pos, velocity = velocity, size = size, energy = energy, color = color });
 		}
 		internal override Component CloneTo(GameObject target) {
 			ParticleEmitter p = (ParticleEmitter)base.CloneTo(target);
