@@ -104,14 +104,15 @@ public class ToolsTests {
 	}
 
 	[Fact]
-	public void ClipObjectProjectorSetsTheClipTextureAndMatrixEachFrame() {
+	public void ClipObjectProjectorSetsTheClipTextureAndMatrixFromItsCameraEachFrame() {
 		string o = Tools("frames 1\n" + Globals);
-		Assert.Contains("[[_ClipTexture, projected (Texture2D)], [_ClipTextureMatrix, ", o);
+		// Size 5, planes 0.3 and 1000: an orthographic box 2.5 wide each way.
+		Assert.Contains("[[_ClipTexture, projected (Texture2D)], [_ClipTextureMatrix, 0.40000\t0.00000\t0.00000\t0.00000\n0.00000\t0.40000\t0.00000\t0.00000\n0.00000\t0.00000\t-0.00200\t-1.00060\n", o);
 	}
 
 	// The GUI's buttons: "Download <url>" at y 20 (InstantiateResource), at y 60 (StreamAdditiveScene); mouse y counts up.
 	[Fact]
-	public void InstantiateResourceDownloadsInstantiatesAndUnloadsOrShowsTheError() {
+	public void InstantiateResourceDownloadsInstantiatesAndUnloadsOrShowsTheErrorOnEachPlatform() {
 		string o = Tools("frames 1\ngui\nmouse 100 738\nclick\ngui\ndump SampleBase(Clone)\nclick\ngui\ndump SampleBase(Clone)");
 		string[] gui = Host.Answers(o, "gui");
 		Assert.StartsWith("Button \"Download SampleBase.unity3d\" (x:0.00, y:20.00,", gui[0]);
@@ -124,13 +125,13 @@ public class ToolsTests {
 
 		string p = Host.Project();
 		File.Delete(Path.Combine(p, "SampleBase.unity3d"));
-		o = Tools("frames 1\nmouse 100 738\nclick\ngui", "--platform editor", p);
+		o = Tools("frames 1\nmouse 100 738\nclick\ngui", "--platform windows", p);
 		Assert.Contains("Couldnt load resource", o);
 		Assert.StartsWith("Label \"Couldn't open file " + Path.Combine(p, "SampleBase.unity3d") + "\"", Host.Answer(o, "gui"));
 	}
 
 	[Fact]
-	public void StreamAdditiveSceneLoadsTheSceneFromDiskAndUnloadsOrShowsTheError() {
+	public void StreamAdditiveSceneLoadsTheSceneFromDiskAndUnloadsOrShowsTheErrorOnEachPlatform() {
 		string o = Tools("frames 1\nmouse 100 698\nclick\ngui\ndump AdditiveScene\nclick\ngui\nget Streamer StreamAdditiveScene.assetBundle", "--platform editor");
 		Assert.Contains("Label \"100%\" (x:0.00, y:60.00,", o);
 		Assert.Contains("Button \"Unload Resource\" (x:40.00, y:60.00,", o);
@@ -140,7 +141,7 @@ public class ToolsTests {
 
 		string p = Host.Project();
 		File.Delete(Path.Combine(p, "packed_resource.unity3d"));
-		o = Tools("frames 1\nmouse 100 698\nclick\ngui\ndump AdditiveScene", "--platform editor", p);
+		o = Tools("frames 1\nmouse 100 698\nclick\ngui\ndump AdditiveScene", "--platform windows", p);
 		Assert.StartsWith("Label \"Couldn't open file ", Host.Block(o, "gui")[1]);
 		Assert.Contains("Level 'AdditiveScene' couldn't be loaded", o);
 		Assert.Equal("error: no object AdditiveScene", Host.Answer(o, "dump AdditiveScene"));

@@ -11,7 +11,7 @@ public void OnRenderObject (){
     float xx = camera.orthographicSize * 0.5f;
     float cameraNearPlane = camera.nearClipPlane;
     float cameraFarPlane = camera.farClipPlane;
-    Matrix4x4 camProj = Matrix4x4.Ortho(-1, 1, -1, 1, 0, 1);
+    Matrix4x4 camProj = Matrix4x4.Ortho(-xx, xx, -xx, xx, cameraNearPlane, cameraFarPlane);
     Shader.SetGlobalMatrix ("_ClipTextureMatrix", transform.worldToLocalMatrix * camProj);
     
 }

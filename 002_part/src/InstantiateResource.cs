@@ -23,8 +23,9 @@ public class InstantiateResource : MonoBehaviour {
 		{
     		download = new WWW ( url );
 		}
-		else if(Application.platform == RuntimePlatform.OSXEditor){
-    		// The editor reads the bundle from the project folder, one level above Assets.
+		else{
+    		// Elsewhere, as in the editor, the bundle is read from the project folder, one level
+    		// above Assets.
     		download = new WWW ("file://" + Application.dataPath + "/../"  + url );    	
     	}
 		yield return download;

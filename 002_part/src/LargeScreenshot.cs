@@ -32,7 +32,9 @@ public IEnumerator TakeLargeScreenshot2() {
 	timeScaleReset[0] = Time.timeScale;
 	timeScaleReset[1] = Time.fixedDeltaTime;
 	Time.timeScale = 0;
+	ArrayList frozen = new ArrayList();
 	foreach(Rigidbody rigid in FindObjectsOfType(typeof(Rigidbody))){
+		if(!rigid.isKinematic) frozen.Add(rigid);
 		rigid.isKinematic = true;
 	}
 	yield return null;
@@ -55,6 +57,7 @@ System.IO.File.WriteAllBytes( Application.dataPath + "/../yup.png", bytes);
 	Destroy(shot);	
 	Time.timeScale = timeScaleReset[0];
 	Time.fixedDeltaTime = timeScaleReset[1];
+	foreach(Rigidbody rigid in frozen) rigid.isKinematic = false;
 	takeScreenshot = false;
 	
 }

@@ -16,8 +16,8 @@ public class StreamAdditiveScene : MonoBehaviour {
     public AssetBundle assetBundle;
 
     /// <summary>
-    /// Same url rules as InstantiateResource: only web players and the OSX editor accept relative
-    /// urls.
+    /// Same url rules as InstantiateResource: web players read a relative url from the page, other
+    /// platforms from the project folder.
     /// </summary>
     public IEnumerator StartDownload () {   
     	if ( url.IndexOf("file://")==0  ||url.IndexOf("http://")==0 ){
@@ -27,7 +27,7 @@ public class StreamAdditiveScene : MonoBehaviour {
 		{
     		download = new WWW ( url );
 		}
-		else if(Application.platform == RuntimePlatform.OSXEditor){
+		else{
     		download = new WWW ("file://" + Application.dataPath + "/../"  + url );    	
     	}
 		yield return download;

@@ -19,13 +19,13 @@ static class Player {
 	static int Main(string[] args) {
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		string site = "http://127.0.0.1:5000", scene = "editor", project = Directory.GetCurrentDirectory();
-		bool desktop = false;
+		bool desktop = false, windows = false;
 		for (int i = 0; i + 1 < args.Length; i += 2) {
 			string v = args[i + 1];
 			switch (args[i]) {
 				case "--arg": arg = v; break;
 				case "--site": site = v.TrimEnd('/'); break;
-				case "--platform": desktop = v == "editor"; break;
+				case "--platform": desktop = v == "editor" || v == "windows"; windows = v == "windows"; break;
 				case "--screen": Screen.width = int.Parse(v.Split('x')[0]); Screen.height = int.Parse(v.Split('x')[1]); break;
 				case "--scene": scene = v; break;
 				case "--project": project = Path.GetFullPath(v); break;
@@ -35,7 +35,7 @@ static class Player {
 		}
 		// The page's folder holds the player, its bundles (Resources/*.unity3d) and settings.txt.
 		Directory.SetCurrentDirectory(project);
-		Application.runningOn = desktop ? RuntimePlatform.OSXEditor : RuntimePlatform.OSXWebPlayer;
+		Application.runningOn = windows ? RuntimePlatform.WindowsEditor : desktop ? RuntimePlatform.OSXEditor : RuntimePlatform.OSXWebPlayer;
 		Application.data = desktop ? Path.Combine(project, "Assets") : site;
 		Application.url = desktop ? "" : site + "/";
 		Application.page = Page;
