@@ -149,15 +149,15 @@ public class Support : MonoBehaviour {
 	} // GetClosestVertexPosition
 	
 	/// <summary>
-	/// Adds _t and every descendant on _layer to _result. Each child is added here and then again
-	/// inside the recursive call if it has children, so a layered parent can be listed twice.
+	/// Adds _t and every descendant on _layer to _result, each once: a child with children is added
+	/// by the recursive call.
 	/// </summary>
 	public static void FindWithLayer( Transform _t, int _layer, ref ArrayList _result) {
 		if (_t.gameObject.layer == _layer) {
 			_result.Add(_t);
 		}
 		foreach (Transform child in _t) {
-			if (child.gameObject.layer == _layer) {
+			if (child.gameObject.layer == _layer && child.childCount == 0) {
 				_result.Add(child);
 			}
 			if (child.childCount > 0) {

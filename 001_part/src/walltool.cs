@@ -212,8 +212,9 @@ public class WallTool : MonoBehaviour
 	{
 		BrowserCom.Log("WallTool.Kill()");
 		
-		// Destroy the lock button
+		// Destroy the lock and close buttons
 		Destroy(lockBtn.gameObject);
+		Destroy(closeBtn.gameObject);
 		
 		// Remove WallCheck static reference temporarily
 		WallCheck.currentWall = null;
