@@ -345,9 +345,7 @@ public partial class DataManager : MonoBehaviour {
         }
         var deserializer = new XmlSerializer(typeof(SpaceData));
         using (var file = File.OpenText(fileName)) {
-            var d = (SpaceData)deserializer.Deserialize(XmlReader.Create(file, _safeXmlSettings()));
-            file.Close();
-            return d;
+            return (SpaceData)deserializer.Deserialize(XmlReader.Create(file, _safeXmlSettings()));
         }
     }
 
