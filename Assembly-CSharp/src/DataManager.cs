@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Text.RegularExpressions;
 
-public partial class DataManager : MonoBehaviour {
+public class DataManager : MonoBehaviour {
     // type 2d or 3d
     [System.Serializable]
     public enum Type{_2D, _3D, _PROJ};

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public partial class GuidedTour : MonoBehaviour
+public class GuidedTour : MonoBehaviour
 {
 	#region Singleton
 	private static GuidedTour s_Instance;

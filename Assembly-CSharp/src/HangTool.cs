@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 
-public partial class HangTool : MonoBehaviour {
+public class HangTool : MonoBehaviour {
 
 	// DECLARE OBJECTS
 	public Transform dragArt;
