@@ -79,13 +79,11 @@ public IEnumerator TakeLargeScreenshot() {
 	int width = Screen.width;
 	int height = Screen.height;
 	Texture2D scrShot = new Texture2D(width, height, TextureFormat.RGB24, false);
-	int dispCount = 1;
 	// Tile width on the near plane; with xMin -0.2, xMax 0.2 and scale 8 each tile spans 0.05.
 	float factor = (xMax-xMin)/(scale*1f);
 	float factor2 = (yMax-yMin)/(scale*1f);
     	for(int y = 0; y < scale; y++){
         	for(int x = 0; x < scale; x++){
-            	dispCount ++;
            
         	    // marg widens each tile by that fraction of a tile on every side; at 0 the tiles
         	    // just touch.

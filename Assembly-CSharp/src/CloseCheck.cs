@@ -77,7 +77,6 @@ public class CloseCheck : MonoBehaviour
 
 		//Get closest triangle and project this point to it
 		Vector3[] verts = Support.GetConnectedVertices(ref mesh, closestIndex);
-		closestDist = 10000000f;
 		foreach (Vector3 v in verts)
 		{
 			Support.DrawCross(meshTransform.TransformPoint(v), 20f, Color.green);

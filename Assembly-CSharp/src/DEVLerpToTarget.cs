@@ -16,8 +16,6 @@ public class DEVLerpToTarget : MonoBehaviour
     {
         yield return 0;
 
-        Color centerColor = new Color(0,0,0,1);
-
         for (float i = 0; i < 1.0f; i += Time.deltaTime * 1.0f )
         {
             yield return 0;

@@ -351,8 +351,7 @@ public class DataManager : MonoBehaviour {
 
     public static SpaceData DeSerializeFromXmlString(string s) {
         var deserializer = new XmlSerializer(typeof(SpaceData));
-        SpaceData d = (SpaceData)deserializer.Deserialize(XmlReader.Create(new StringReader(s), _safeXmlSettings()));
-        return d;
+        return (SpaceData)deserializer.Deserialize(XmlReader.Create(new StringReader(s), _safeXmlSettings()));
     }
 
     static XmlReaderSettings _safeXmlSettings() {
@@ -366,8 +365,7 @@ public class DataManager : MonoBehaviour {
 
     static string _stripWhiteSpace(string s) {
         Regex re = new Regex(">\\s*<");
-        string s2 = re.Replace(s, "><");
-        return s2;
+        return re.Replace(s, "><");
     }
 
     static void _compressFile(string fileName) {

@@ -117,8 +117,7 @@ public class Minimap : MonoBehaviour {
   		playFPC.position =_p + (Vector3.up*(cc.height*0.5f)) + 0.05f*Vector3.up;
 	}
 	private int OverGuidePoint() {
-	    int nearest = GuidedTour.instance.FindClosest(0.2f);
-	    return nearest;
+	    return GuidedTour.instance.FindClosest(0.2f);
 	}
 	private bool InsideCameraBounds (Vector3 _p) {
 		// No position counts as inside while the camera is in a transition, which blocks clicks
@@ -150,8 +149,6 @@ public class Minimap : MonoBehaviour {
 		// The normalized screen x drives world x scaled by the height span, and screen y drives
 		// world z scaled by the width span, each centered on the map camera.
 		Vector3 off = new Vector3(h*pixelCoords.x - h*0.5f, 0, w*pixelCoords.y - w*0.5f);
-		Vector3 pp = pos + off;
-
-		return pp;
+		return pos + off;
 	}
 }

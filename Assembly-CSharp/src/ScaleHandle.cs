@@ -116,7 +116,7 @@ public class ScaleHandle : MonoBehaviour {
 		colliderObj.rigidbody.drag = 5;
 		colliderObj.rigidbody.isKinematic = false;
 		colliderObj.rigidbody.freezeRotation = true;
-		BoxCollider bc = (BoxCollider)colliderObj.gameObject.AddComponent(typeof(BoxCollider));
+		colliderObj.gameObject.AddComponent(typeof(BoxCollider));
 		ScaleCheck sc = (ScaleCheck)colliderObj.gameObject.AddComponent(typeof(ScaleCheck));
 		sc.ignore = wallTool.transform;
 		sc.handle = this;

@@ -12,9 +12,8 @@ public class SocketAction : MonoBehaviour {
 	void Update () {	}
 
 	public void OnDataReceived(string _data) {
-    string stripChar = "\r\n";
     // Trailing CR and LF are stripped at both ends before the message is split on colons.
-    _data = _data.Trim(stripChar.ToCharArray());
+    _data = _data.Trim("\r\n".ToCharArray());
     Console.WriteLine("DATA RECIEVED " + _data);
     if(_data.IndexOf(":") == -1) return;
     string[] split = _data.Split(":"[0]);
@@ -114,8 +113,7 @@ public class SocketAction : MonoBehaviour {
     float x = ConvertStringFloat(split[0]);
     float y = ConvertStringFloat(split[1]);
     float z = ConvertStringFloat(split[2]);
-    Vector3 v = new Vector3(x, y, z);
-    return v;
+    return new Vector3(x, y, z);
   }
 
   Quaternion ParseQuaternion(string _str) {
@@ -124,8 +122,7 @@ public class SocketAction : MonoBehaviour {
     for (int i=0; i<4; i++) {
       fa[i] = ConvertStringFloat(split[i]);
     }
-    Quaternion q = new Quaternion(fa[0], fa[1], fa[2], fa[3]);
-    return q;
+    return new Quaternion(fa[0], fa[1], fa[2], fa[3]);
   }
 
   float ConvertStringFloat(string stringVal)

@@ -240,7 +240,6 @@ public class Support : MonoBehaviour {
 
 	// replaces line breaks in different strings to same standard //
 	public static string FormatForBrowser(string _str) {
-		string r = "{NL}";
 		return _str;
 	} // FormatForBrowser
 	

@@ -219,8 +219,6 @@ public class WallTool : MonoBehaviour
 		// Remove WallCheck static reference temporarily
 		WallCheck.currentWall = null;
 		
-		int i = 0;
-		
 		// Every hung artwork is handed back to HangTool before the wall is destroyed, so it is not
 		// lost with the wall.
 		foreach (DictionaryEntry de in ArtOnWalls)
@@ -229,7 +227,6 @@ public class WallTool : MonoBehaviour
 			ArrayList data = (ArrayList)de.Value;
 			Transform t = (Transform)data[0];
 			HangTool.instance.RestoreArtOnDynamicWall(t);
-			i ++;
 		}
 		
 		// Destroy myself
@@ -380,7 +377,7 @@ public class WallTool : MonoBehaviour
 					if (vertexIndex == -1)
 						continue;
 
-					Mesh mesh = (Mesh)((MeshFilter)floors[i].GetComponent(typeof(MeshFilter))).mesh;
+					Mesh mesh = ((MeshFilter)floors[i].GetComponent(typeof(MeshFilter))).mesh;
 					Vector3[] connectedVertices = Support.GetConnectedVertices(ref mesh, vertexIndex);
 					
 					foreach(Vector3 v in connectedVertices)
