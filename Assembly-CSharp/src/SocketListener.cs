@@ -30,7 +30,7 @@ public class SocketListener : MonoBehaviour
 	public static void logMessage(string msg) {
     // The timestamp uses a date-and-time format down to 7 digits of fractional seconds.
     string tStamp = DateTime.Now.ToString("yyMMdd' 'HH'.'mm':'ss':'fffffff");
-    BrowserCom.Log(tStamp + ": SocketListener@2229: " + msg);
+    BrowserCom.Log(tStamp + ": SocketListener@" + kPort + ": " + msg);
 	}
 
   private void Awake()
