@@ -7,12 +7,12 @@ public class ClipObject : MonoBehaviour {
 public void OnRenderObject (){
     Shader.SetGlobalTexture ("_ClipTexture", clipTexture);
 
-    float xx = transform.localScale.x * -1 * 0.5f;
-    float xy = transform.localScale.x *  1 * 0.5f;
-    // Span is localScale.x, so x scale 4 gives xx -2, xy 2, scale 0.25. Zero x scale divides by
-    // zero.
-    float scale = 1.0f / (xy - xx);
-    Matrix4x4 camProj = Matrix4x4.TRS(new Vector3(xx * -1, 0, 0), Quaternion.identity, new Vector3(scale, scale, scale));
+    float xMin = transform.localScale.x * -1 * 0.5f;
+    float xMax = transform.localScale.x *  1 * 0.5f;
+    // Span is localScale.x, so x scale 4 gives xMin -2, xMax 2, scale 0.25. Zero x scale divides
+    // by zero.
+    float scale = 1.0f / (xMax - xMin);
+    Matrix4x4 camProj = Matrix4x4.TRS(new Vector3(xMin * -1, 0, 0), Quaternion.identity, new Vector3(scale, scale, scale));
     Shader.SetGlobalMatrix ("_ClipTextureMatrix", transform.worldToLocalMatrix * camProj);
     
 }

@@ -27,7 +27,7 @@ public void Update () {
 /// Renders camera i into rt[i], then saves rt[2] at rt[0]'s size; rt needs three entries and one
 /// per camera.
 /// </summary>
-public IEnumerator TakeLargeScreenshot2() {
+public IEnumerator TakeRenderTextureScreenshot() {
 	Texture2D shot = new Texture2D( rt[0].width, rt[0].height, TextureFormat.RGB24, false);
 	timeScaleReset[0] = Time.timeScale;
 	timeScaleReset[1] = Time.fixedDeltaTime;
@@ -80,18 +80,18 @@ public IEnumerator TakeLargeScreenshot() {
 	int height = Screen.height;
 	Texture2D scrShot = new Texture2D(width, height, TextureFormat.RGB24, false);
 	// Tile width on the near plane; with xMin -0.2, xMax 0.2 and scale 8 each tile spans 0.05.
-	float factor = (xMax-xMin)/(scale*1f);
-	float factor2 = (yMax-yMin)/(scale*1f);
+	float tileWidth = (xMax-xMin)/(scale*1f);
+	float tileHeight = (yMax-yMin)/(scale*1f);
     	for(int y = 0; y < scale; y++){
         	for(int x = 0; x < scale; x++){
            
         	    // marg widens each tile by that fraction of a tile on every side; at 0 the tiles
         	    // just touch.
-        	    float xX = xMin + x*factor - factor*marg;
-                float xXmax = xX + factor + factor*marg *2;
-        	    float xY = yMin + y*factor2 - factor2*marg;
-            	float xYmax = xY + factor2 + factor2*marg *2;
-            	perspOffCenter = PerspectiveOffCenter(xX, xXmax, xY, xYmax,GetComponent<Camera>().nearClipPlane,GetComponent<Camera>().farClipPlane);
+        	    float left = xMin + x*tileWidth - tileWidth*marg;
+                float right = left + tileWidth + tileWidth*marg *2;
+        	    float bottom = yMin + y*tileHeight - tileHeight*marg;
+            	float top = bottom + tileHeight + tileHeight*marg *2;
+            	perspOffCenter = PerspectiveOffCenter(left, right, bottom, top,GetComponent<Camera>().nearClipPlane,GetComponent<Camera>().farClipPlane);
                 yield return null;
                 GetComponent<Camera>().projectionMatrix = perspOffCenter;
                 GetComponent<Camera>().Render();
