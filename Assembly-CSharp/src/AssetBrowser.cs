@@ -248,7 +248,7 @@ public class AssetBrowser : MonoBehaviour
 		Pack();
 	}
 
-	public void RemoveArt2(Transform _t)
+	public void RemoveArtByTextureName(Transform _t)
 	{
 
 		for (int i = 0; i < ArtList.Count; i++)

@@ -103,15 +103,15 @@ public class BrowserCom : MonoBehaviour {
   }
 
   // --------------------------- logging ----------------------------
-	static public int lc;
+	static public int logCount;
 
   static public void Log (string _txt) {
   	// The log is dropped until Awake has set devOut.
   	if(devOut == null) return;
 
     // The newest entry goes on top with a running count, and the text keeps growing with no limit.
-    devOut.text = lc + ": " + _txt + "\n" + devOut.text;
-    lc++;
+    devOut.text = logCount + ": " + _txt + "\n" + devOut.text;
+    logCount++;
   }
 	static public float DEVLoadTime;
 }

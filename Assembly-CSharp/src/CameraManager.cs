@@ -379,8 +379,8 @@ public class CameraManager : MonoBehaviour		// Controller for everything that re
         camBirdseyeMover.gameObject.SetActiveRecursively(false);
 
         float t = 0f;
-        float speed = 1.5f;
-        float rate = 1f / speed;
+        float duration = 1.5f;
+        float rate = 1f / duration;
         while (t < 1)
         {
             UpdateTransitionCamera(t, _data);
@@ -487,10 +487,10 @@ public class CameraManager : MonoBehaviour		// Controller for everything that re
     
     void UpdateTransitionCamera(float _t, TransitionData _data)
     {
-        float speed = 0.5f - Mathf.Cos(_t * Mathf.PI) * 0.5f;
-        camTransition.position = Vector3.Lerp(_data.fromCam.transform.position, _data.toCam.transform.position, speed);
-        camTransition.rotation = Quaternion.Lerp(_data.fromCam.transform.rotation, _data.toCam.transform.rotation, speed);
-        camTransition.camera.fieldOfView = Mathf.Lerp(_data.fromCam.fieldOfView, _data.toCam.fieldOfView, speed);
+        float blend = 0.5f - Mathf.Cos(_t * Mathf.PI) * 0.5f;
+        camTransition.position = Vector3.Lerp(_data.fromCam.transform.position, _data.toCam.transform.position, blend);
+        camTransition.rotation = Quaternion.Lerp(_data.fromCam.transform.rotation, _data.toCam.transform.rotation, blend);
+        camTransition.camera.fieldOfView = Mathf.Lerp(_data.fromCam.fieldOfView, _data.toCam.fieldOfView, blend);
     }
     
     void ResetFPC()

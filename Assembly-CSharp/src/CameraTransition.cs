@@ -52,9 +52,9 @@ public class CameraTransition : MonoBehaviour
     {
         // Turns duration in seconds into progress per second; with duration 1.0 the loop runs for
         // about one second.
-        float dur = 1.0f / duration;
+        float rate = 1.0f / duration;
 
-        for (float i = 0.0f; i < 1.0f; i += Time.deltaTime * dur)
+        for (float i = 0.0f; i < 1.0f; i += Time.deltaTime * rate)
         {
             UpdateCamera(i);
 			yield return 0;

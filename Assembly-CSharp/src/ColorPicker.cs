@@ -23,7 +23,7 @@ public class ColorPicker : MonoBehaviour
 	/// </summary>
 	private int layerMask = (1 << 16) | (1 << 23);
 	
-	private int s = 12;
+	private int gridSize = 12;
 	
 	/// <summary>
 	/// Screen rect cached in Inside, which must run before GetTexturePosition each frame.
@@ -146,15 +146,15 @@ public class ColorPicker : MonoBehaviour
 		Vector2 p = GetTexturePosition();
 		
 		// Snaps to a 12px grid, e.g. x=30 becomes cell 2 at offset 24.
-		p.x = (int)p.x / s;
-		p.y = (int)p.y / s;
+		p.x = (int)p.x / gridSize;
+		p.y = (int)p.y / gridSize;
 		
 		//offset to gui pos
 		Rect r = highlight.pixelInset;					//get rect reference
 		Rect g = guiTexture.pixelInset;
 		// Highlight position is capped at x -272 and y 44.
-		r.x = Mathf.Min(g.x + p.x * s, -272);
-		r.y = Mathf.Min(guiTexture.pixelInset.y + p.y * s, 68-24);
+		r.x = Mathf.Min(g.x + p.x * gridSize, -272);
+		r.y = Mathf.Min(guiTexture.pixelInset.y + p.y * gridSize, 68-24);
 		
 		highlight.pixelInset = r;						//update rect
 	}

@@ -255,8 +255,8 @@ public class GuidedTour : MonoBehaviour
 		
 		// Takes distance/5 seconds, e.g. 10 units lasts 2 s; a zero distance gives an infinite
 		// rate and finishes in one frame.
-		float dist				= Vector3.Distance(currentTarget.position, o) * 0.2f;
-		float rate				= 1/dist;
+		float duration			= Vector3.Distance(currentTarget.position, o) * 0.2f;
+		float rate				= 1/duration;
 		f.enabled				= false;
 		
 		//lerp over time

@@ -7,16 +7,16 @@ public class Loading : MonoBehaviour
 	public GUITexture ttl;
 	public Color col;
 	
-	private float s = 12;
+	private float pulseSpeed = 12;
 	
 	void Update()
 	{
 
 		// Each alpha ranges 0 to 0.5; the three waves are offset by one second of time scaled by
-		// s, giving a pulsing sequence.
-		float rb = (Mathf.Sin(Time.time*s) + 1) * (1.0f/4.0f);
-		float gb = (Mathf.Sin((Time.time+1)*s) + 1) * (1.0f/4.0f);
-		float bb = (Mathf.Sin((Time.time+2)*s) + 1) * (1.0f/4.0f);
+		// pulseSpeed, giving a pulsing sequence.
+		float rb = (Mathf.Sin(Time.time*pulseSpeed) + 1) * (1.0f/4.0f);
+		float gb = (Mathf.Sin((Time.time+1)*pulseSpeed) + 1) * (1.0f/4.0f);
+		float bb = (Mathf.Sin((Time.time+2)*pulseSpeed) + 1) * (1.0f/4.0f);
 		
 		Color rcol = col;
 		rcol.a = rb;

@@ -137,8 +137,8 @@ public class Minimap : MonoBehaviour {
 		Vector3 pixelCoords;
 		// The inset is taken as relative to the top-right corner, so a negative x or y places the
 		// map inside the screen.
-		Vector3 pixelMeters = new Vector3(Screen.width + pixelRect.x,Screen.height + pixelRect.y,0);
-		pixelCoords = pm - pixelMeters;
+		Vector3 mapCorner = new Vector3(Screen.width + pixelRect.x,Screen.height + pixelRect.y,0);
+		pixelCoords = pm - mapCorner;
 		pixelCoords.x = pixelCoords.x/pixelRect.width;
 		pixelCoords.y = pixelCoords.y/pixelRect.height;
 
