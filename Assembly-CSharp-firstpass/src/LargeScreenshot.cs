@@ -80,8 +80,8 @@ public IEnumerator TakeLargeScreenshot() {
 	int height = Screen.height;
 	Texture2D scrShot = new Texture2D(width, height, TextureFormat.RGB24, false);
 	// Tile width on the near plane; with xMin -0.2, xMax 0.2 and scale 8 each tile spans 0.05.
-	float tileWidth = (xMax-xMin)/(scale*1f);
-	float tileHeight = (yMax-yMin)/(scale*1f);
+	float tileWidth = (xMax-xMin)/scale;
+	float tileHeight = (yMax-yMin)/scale;
     	for(int y = 0; y < scale; y++){
         	for(int x = 0; x < scale; x++){
            
