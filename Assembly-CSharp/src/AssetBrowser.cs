@@ -70,10 +70,10 @@ public class AssetBrowser : MonoBehaviour
 		bgBox.transform.localScale = Vector3.zero;
 		bgBox.transform.position = new Vector3(0, 0, 0);
 
-		var gt = (GUITexture)bgBox.gameObject.AddComponent(typeof(GUITexture));
-		gt.texture = bg;
-		gt.color = new Color(1, 1, 1, 0.35f);
-		gt.pixelInset = new Rect(0, 0, Screen.width, bg.height);
+		var bgGui = (GUITexture)bgBox.gameObject.AddComponent(typeof(GUITexture));
+		bgGui.texture = bg;
+		bgGui.color = new Color(1, 1, 1, 0.35f);
+		bgGui.pixelInset = new Rect(0, 0, Screen.width, bg.height);
 
 
 		// Background of scrollBar
@@ -84,9 +84,9 @@ public class AssetBrowser : MonoBehaviour
 		// then handle on top.
 		scrlBg.transform.position = new Vector3(0, 0, 2);
 
-		var gt3 = (GUITexture)scrlBg.gameObject.AddComponent(typeof(GUITexture));
-		gt3.texture = scrollBg;
-		gt3.pixelInset = new Rect(0, 0, Screen.width, scrollHandle.height);
+		var scrollBgGui = (GUITexture)scrlBg.gameObject.AddComponent(typeof(GUITexture));
+		scrollBgGui.texture = scrollBg;
+		scrollBgGui.pixelInset = new Rect(0, 0, Screen.width, scrollHandle.height);
 	
 		// Add the scroll handle
 		scrlHandle = new GameObject("ScollHandle").transform;
@@ -94,9 +94,9 @@ public class AssetBrowser : MonoBehaviour
 		scrlHandle.transform.localScale = Vector3.zero;
 		scrlHandle.transform.position = new Vector3(0, 0, 3);
 
-		var gt2 = (GUITexture)scrlHandle.gameObject.AddComponent(typeof(GUITexture));
-		gt2.texture = scrollHandle;
-		gt2.pixelInset = new Rect(0, 0, scrollHandle.width, scrollHandle.height);
+		var handleGui = (GUITexture)scrlHandle.gameObject.AddComponent(typeof(GUITexture));
+		handleGui.texture = scrollHandle;
+		handleGui.pixelInset = new Rect(0, 0, scrollHandle.width, scrollHandle.height);
 	
 		// Add the behaviour the scrollHandle
 		scrlHandle.gameObject.AddComponent(typeof(AssetScrollbar));

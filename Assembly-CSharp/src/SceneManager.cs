@@ -283,8 +283,8 @@ public class SceneManager : MonoBehaviour {
 			// INFORM OTHER CLIENTS
 			if (space=="dalleren") {
 				float rot = ad.rotation.eulerAngles.y;
-				Vector3 art = GetScale(ad.size);
-				string s = art.x + "x" + art.y + "x" + art.z;
+				Vector3 scale = GetScale(ad.size);
+				string s = scale.x + "x" + scale.y + "x" + scale.z;
 				string p = ad.position.x + "x" + ad.position.y + "x" + ad.position.z;
 				SocketListener.Send("Artwork:" + ad.id + ":" + p + ":" + s + ":" + rot);
 			}
